@@ -1,0 +1,13 @@
+namespace Welletec.Vertical.Web.Server;
+
+/// <summary>
+///     Запрос на получение атрибутов объекта по их именам и линку
+/// </summary>
+public class GetObjectAttributesByNamesRequestDto
+{
+    /// <summary>
+    ///     Имена запрашиваемых атрибутов
+    /// </summary>
+    [JsonPropertyName("attributesNames")]
+    public List<string> AttributesNames { get; set; } = new();
+}
