@@ -26,7 +26,15 @@ namespace Welletec.Vertical.Core
         /// <summary>
         /// Пользователь
         /// </summary>
-        User = 8
+        User = 8,
+        /// <summary>
+        /// Подразделение (то же, что <see cref="Unit"/>).
+        /// </summary>
+        Department = Unit,
+        /// <summary>
+        /// Группа – должность (то же, что <see cref="Post"/>).
+        /// </summary>
+        Group = Post,
     }
 
     /// <summary>
@@ -46,6 +54,82 @@ namespace Welletec.Vertical.Core
         /// Единственный объект в технологии (не шаблон и не разветвляется в рамках технологии).
         /// </summary>
         Single,
+        /// <summary>
+        /// Не шаблонированный объект (нет технологии).
+        /// </summary>
+        None = 3,
+        /// <summary>
+        /// Не шаблонированный.
+        /// </summary>
+        NotTemplated = 4,
+        /// <summary>
+        /// Не шаблонированный (то же, что <see cref="NotTemplated"/>).
+        /// </summary>
+        Nontemplated = NotTemplated,
+        /// <summary>
+        /// Не определено.
+        /// </summary>
+        Undefined = 5,
+        /// <summary>
+        /// Прототип.
+        /// </summary>
+        Prototype = 6,
+        /// <summary>
+        /// Вариант.
+        /// </summary>
+        Variant = 7,
+        /// <summary>
+        /// Вариативная технология.
+        /// </summary>
+        Variative = 8,
+        /// <summary>
+        /// Простая технология.
+        /// </summary>
+        Simple = 9,
+        /// <summary>
+        /// Производная технология.
+        /// </summary>
+        Derived = 10,
+        /// <summary>
+        /// Версия.
+        /// </summary>
+        Version = 11,
+        /// <summary>
+        /// Единственная версия.
+        /// </summary>
+        SingleVersion = 12,
+        /// <summary>
+        /// Базовая технология.
+        /// </summary>
+        BaseTechnology = 13,
+        /// <summary>
+        /// По шаблону.
+        /// </summary>
+        ByTemplate = 14,
+        /// <summary>
+        /// Данные в базе.
+        /// </summary>
+        Database = 15,
+        /// <summary>
+        /// Удалён.
+        /// </summary>
+        Del = 16,
+        /// <summary>
+        /// Единичный технологический процесс.
+        /// </summary>
+        Etp = 17,
+        /// <summary>
+        /// Типовой технологический процесс.
+        /// </summary>
+        Ttp = 18,
+        /// <summary>
+        /// Операционный шаблон технологии.
+        /// </summary>
+        OperationalTechTemplate = 19,
+        /// <summary>
+        /// Параметрический шаблон технологии.
+        /// </summary>
+        ParametricTechTemplate = 20,
     }
 
     /// <summary>
@@ -83,6 +167,34 @@ namespace Welletec.Vertical.Core
         /// Связь, которая была удалена в данной вариации, и объект в вариативной вариации исключается.
         /// </summary>
         Excluded = 4,
+        /// <summary>
+        /// Не определено (то же, что <see cref="Undefined"/>).
+        /// </summary>
+        Unknown = Undefined,
+        /// <summary>
+        /// Изменённый объект (то же, что <see cref="Changed"/>).
+        /// </summary>
+        Modified = Changed,
+        /// <summary>
+        /// Исключённый объект (то же, что <see cref="Excluded"/>).
+        /// </summary>
+        Exclude = Excluded,
+        /// <summary>
+        /// Объект создан в типовом технологическом процессе.
+        /// </summary>
+        CreatedInTtp = 5,
+        /// <summary>
+        /// Объект создан в единичном технологическом процессе.
+        /// </summary>
+        CreatedInEtp = 6,
+        /// <summary>
+        /// Объект не существует.
+        /// </summary>
+        NotExist = 7,
+        /// <summary>
+        /// Объект в изменении.
+        /// </summary>
+        ObjectInChanged = 8,
     }
 
 
@@ -107,6 +219,10 @@ namespace Welletec.Vertical.Core
         /// Полный доступ
         /// </summary>
         FullAccess,
+        /// <summary>
+        /// Чтение (то же, что <see cref="ReadOnly"/>).
+        /// </summary>
+        Read = ReadOnly,
     }
 
     /// <summary>
@@ -126,6 +242,34 @@ namespace Welletec.Vertical.Core
         /// Возможная
         /// </summary>
         Possible = 2,
+        /// <summary>
+        /// Нет привязки.
+        /// </summary>
+        None = 3,
+        /// <summary>
+        /// Привязка к группе понятий.
+        /// </summary>
+        ConceptGroup = 4,
+        /// <summary>
+        /// Основная привязка.
+        /// </summary>
+        MainBinding = 5,
+        /// <summary>
+        /// Внешняя привязка.
+        /// </summary>
+        ExternalBinding = 6,
+        /// <summary>
+        /// Привязка к категории.
+        /// </summary>
+        Category = 7,
+        /// <summary>
+        /// Привязка к объекту.
+        /// </summary>
+        Object = 8,
+        /// <summary>
+        /// Привязка к модели.
+        /// </summary>
+        Model = 9,
     }
 
     /// <summary>
@@ -142,6 +286,22 @@ namespace Welletec.Vertical.Core
         /// Один ко многим.
         /// </summary>
         ManyToOne = TechObjectTypeBindingType.Possible,
+        /// <summary>
+        /// По типу.
+        /// </summary>
+        UseType = 3,
+        /// <summary>
+        /// С объектом.
+        /// </summary>
+        Object = 4,
+        /// <summary>
+        /// Никогда не внешний.
+        /// </summary>
+        NeverExternal = 5,
+        /// <summary>
+        /// Настраиваемая.
+        /// </summary>
+        Customizable = 6,
     }
 
     /// <summary>
@@ -218,6 +378,14 @@ namespace Welletec.Vertical.Core
         /// Атрибут.
         /// </summary>
         Attribute = 1,
+        /// <summary>
+        /// Тип атрибута.
+        /// </summary>
+        AttributeType = 2,
+        /// <summary>
+        /// Применяемость.
+        /// </summary>
+        Effectivity = 3,
     }
 
     /// <summary>
@@ -302,5 +470,21 @@ namespace Welletec.Vertical.Core
         /// Дискретное.
         /// </summary>
         Discrete = 1,
+        /// <summary>
+        /// По умолчанию.
+        /// </summary>
+        Default = 2,
+        /// <summary>
+        /// Вхождение.
+        /// </summary>
+        Entry = 3,
+        /// <summary>
+        /// Техсвязь.
+        /// </summary>
+        TechLink = 4,
+        /// <summary>
+        /// Значение атрибута.
+        /// </summary>
+        AttributeValue = 5,
     }
 }

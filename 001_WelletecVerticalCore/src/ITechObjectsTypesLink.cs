@@ -18,7 +18,67 @@ namespace Welletec.Vertical.Core
         /// <summary>
         /// Обратное направление
         /// </summary>
-        Reverse = -1
+        Reverse = -1,
+        /// <summary>
+        /// Не определено.
+        /// </summary>
+        Unknown = 2,
+        /// <summary>
+        /// Все.
+        /// </summary>
+        All = Both,
+        /// <summary>
+        /// Любое.
+        /// </summary>
+        Any = Both,
+        /// <summary>
+        /// Вперёд.
+        /// </summary>
+        Forward = Direct,
+        /// <summary>
+        /// Назад.
+        /// </summary>
+        Backward = Reverse,
+        /// <summary>
+        /// Исходящее.
+        /// </summary>
+        Outgoing = Direct,
+        /// <summary>
+        /// Вверх.
+        /// </summary>
+        Up = Reverse,
+        /// <summary>
+        /// Вниз.
+        /// </summary>
+        Down = Direct,
+        /// <summary>
+        /// Снизу вверх.
+        /// </summary>
+        BottomToTop = 10,
+        /// <summary>
+        /// От себя к дочернему.
+        /// </summary>
+        SelfToChild = 11,
+        /// <summary>
+        /// Вправо.
+        /// </summary>
+        Right = 12,
+        /// <summary>
+        /// Этот объект.
+        /// </summary>
+        This = 13,
+        /// <summary>
+        /// Иерархическое.
+        /// </summary>
+        Hierarchical = 14,
+        /// <summary>
+        /// Один ко многим.
+        /// </summary>
+        OneToMany = 15,
+        /// <summary>
+        /// Многие к одному.
+        /// </summary>
+        ManyToOne = 16,
     }
 
     /// <summary>
@@ -246,7 +306,23 @@ namespace Welletec.Vertical.Core
         /// <summary>
         /// Возможная
         /// </summary>
-        Weak = 2
+        Weak = 2,
+        /// <summary>
+        /// Не привязан.
+        /// </summary>
+        NotBound = 3,
+        /// <summary>
+        /// Простая.
+        /// </summary>
+        Simple = 4,
+        /// <summary>
+        /// К объекту.
+        /// </summary>
+        Object = 5,
+        /// <summary>
+        /// Виртуальная.
+        /// </summary>
+        Virtual = 6,
     }
     
     /// <summary>

@@ -37,6 +37,81 @@ namespace Welletec.Vertical.Core
         /// </summary>
         [DisplayName(typeof(Resources), "Warning")]
         Warning,
+        /// <summary>
+        /// Не выполнялся (то же, что <see cref="None"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "NotStarted")]
+        NotStarted = None,
+        /// <summary>
+        /// Выполняется (то же, что <see cref="InProgress"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "InProgress")]
+        Executing = InProgress,
+        /// <summary>
+        /// Выполняется (то же, что <see cref="InProgress"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "InProgress")]
+        Running = InProgress,
+        /// <summary>
+        /// Завершён без ошибок (то же, что <see cref="Succeed"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "Succeed")]
+        Completed = Succeed,
+        /// <summary>
+        /// Завершён без ошибок (то же, что <see cref="Succeed"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "Succeed")]
+        Complete = Succeed,
+        /// <summary>
+        /// Завершён без ошибок (то же, что <see cref="Succeed"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "Succeed")]
+        Success = Succeed,
+        /// <summary>
+        /// Завершён без ошибок (то же, что <see cref="Succeed"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "Succeed")]
+        Successfull = Succeed,
+        /// <summary>
+        /// Завершён без ошибок (то же, что <see cref="Succeed"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "Succeed")]
+        SuccessfullyCompleted = Succeed,
+        /// <summary>
+        /// Готово (то же, что <see cref="Succeed"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "Succeed")]
+        Ready = Succeed,
+        /// <summary>
+        /// Отменён (то же, что <see cref="Canceled"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "Canceled")]
+        Cancelled = Canceled,
+        /// <summary>
+        /// Остановлен (то же, что <see cref="Canceled"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "Canceled")]
+        Stopped = Canceled,
+        /// <summary>
+        /// Завершился с ошибкой (то же, что <see cref="Faulted"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "Faulted")]
+        Failed = Faulted,
+        /// <summary>
+        /// Завершился с ошибкой (то же, что <see cref="Faulted"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "Faulted")]
+        Error = Faulted,
+        /// <summary>
+        /// Завершился с ошибкой (то же, что <see cref="Faulted"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "Faulted")]
+        CompletedWithError = Faulted,
+        /// <summary>
+        /// Завершился с ошибкой (то же, что <see cref="Faulted"/>).
+        /// </summary>
+        [DisplayName(typeof(Resources), "Faulted")]
+        CompleteWithErrors = Faulted,
     }
 
     /// <summary>

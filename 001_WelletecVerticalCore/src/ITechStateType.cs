@@ -1,3 +1,5 @@
+using Welletec.Vertical.Core.DataModels;
+
 namespace Welletec.Vertical.Core
 {
     /// <summary>

@@ -67,7 +67,11 @@ namespace Welletec.Vertical.Core
         /// <summary>
         /// Связь изменена - Изменили "атрибут" связи
         /// </summary>
-        LinkAttributeSaved = 204
+        LinkAttributeSaved = 204,
+        /// <summary>
+        /// Глобальные настройки модели изменены (то же, что <see cref="GlobalSettingsSaved"/>).
+        /// </summary>
+        GlobalSettingsChanged = GlobalSettingsSaved,
 
     }
 

@@ -49,5 +49,29 @@ public enum UpdateObjectConfigurationRequestType
     /// <summary>
     /// Удалить член из варианта
     /// </summary>
-    DeleteMemberFromVariant
+    DeleteMemberFromVariant,
+    /// <summary>
+    /// Создать группу (то же, что <see cref="AddGroup"/>).
+    /// </summary>
+    CreateGroup = AddGroup,
+    /// <summary>
+    /// Создать вариант (то же, что <see cref="AddVariant"/>).
+    /// </summary>
+    CreateVariant = AddVariant,
+    /// <summary>
+    /// Переименовать группу (то же, что <see cref="RenameGroup"/>).
+    /// </summary>
+    UpdateGroup = RenameGroup,
+    /// <summary>
+    /// Переименовать вариант (то же, что <see cref="RenameVariant"/>).
+    /// </summary>
+    UpdateVariant = RenameVariant,
+    /// <summary>
+    /// Включить связь в вариант (то же, что <see cref="AddMemberToVariant"/>).
+    /// </summary>
+    TurnOnLinkForVariant = AddMemberToVariant,
+    /// <summary>
+    /// Исключить связь из варианта (то же, что <see cref="DeleteMemberFromVariant"/>).
+    /// </summary>
+    TurnOffLinkForVariant = DeleteMemberFromVariant,
 }

@@ -1,5 +1,7 @@
 namespace Welletec.Vertical.Core.Implementations
 {
+    using Welletec.Vertical.Core.DataModels;
+
     /// <summary>
     /// Представляет тип связи между объектами в технологической модели.
     /// </summary>

@@ -1,0 +1,8 @@
+namespace Welletec.Vertical.Core;
+
+/// <summary>
+/// Опции прототипа вариативной технологии атрибута
+/// </summary>
+public class TechObjectTypeAttributeVariativeTechnologyPrototypeOptionsDto
+{
+}

@@ -1,0 +1,38 @@
+// Stand-in for the maker's outside library Welletec.ComplexValues (attribute value types).
+
+using System.Text;
+using System.Text.Json.Nodes;
+
+namespace Welletec.ComplexValues;
+
+/// <summary>
+/// A one-line string value; an empty string counts as empty.
+/// </summary>
+public class StringValue : ComplexValue
+{
+    public string Value { get; set; }
+
+    public override bool IsEmpty => string.IsNullOrEmpty(Value);
+
+    /// <summary>
+    /// Reads a value from JSON text: a JSON string, or null.
+    /// </summary>
+    public static StringValue FromJson(string json)
+    {
+        var value = new StringValue();
+        value.Load(JsonNode.Parse(json));
+        return value;
+    }
+
+    public override void Clear() => Value = null;
+
+    public override byte[] ToByteArray() => Encoding.UTF8.GetBytes(Value ?? string.Empty);
+
+    public override string ToString() => Value ?? string.Empty;
+
+    internal override void Load(byte[] data) => Value = Encoding.UTF8.GetString(data);
+
+    internal override void Load(JsonNode node) => Value = JsonText.Read(node);
+
+    internal override JsonNode ToJson() => JsonValue.Create(Value);
+}
