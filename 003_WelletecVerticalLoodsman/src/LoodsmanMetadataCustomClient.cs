@@ -54,6 +54,11 @@ namespace Welletec.Vertical.Loodsman
             return GetTypeLinksByTypeIdAsync(typeId, CancellationToken.None);
         }
 
+        public Task<ICollection<Welletec.Vertical.Loodsman.DataModels.GetInfoAboutTypeMode11OutputDto>> GetTypeLinksByTypeIdAsync(int typeId)
+        {
+            return GetTypeLinksByTypeIdAsync(typeId, CancellationToken.None);
+        }
+
         /// <summary>
         /// Path form is "types/{id}/links". The response is read as the mode-11 type-info DTO.
         /// </summary>

@@ -110,7 +110,8 @@ namespace Welletec.Vertical.Loodsman
         public async Task<ICollection<Welletec.Vertical.Loodsman.DataModels.GetObjectsForChangeGroupOutputDto>> GetObjectsForChangeGroupAsync(int changeGroupId, CancellationToken cancellationToken)
         {
             var url_ = new System.Text.StringBuilder();
-            url_.Append(UrlHelpers.Concat(BaseUrl, "get-objects-for-change-group"));
+            url_.Append(UrlHelpers.Concat(BaseUrl, "get-objects-for-change-group?"));
+            url_.Append(Uri.EscapeDataString("changeGroupId") + "=").Append(Uri.EscapeDataString(ConvertToString(changeGroupId, System.Globalization.CultureInfo.InvariantCulture)));
             return await HttpGetAsync<ICollection<Welletec.Vertical.Loodsman.DataModels.GetObjectsForChangeGroupOutputDto>>(url_.ToString(), cancellationToken);
         }
 
@@ -131,23 +132,23 @@ namespace Welletec.Vertical.Loodsman
 
         public async Task DropChangeGroupForObjAsync(Welletec.Vertical.Loodsman.DataModels.DropChangeGroupForObjInputDto body, CancellationToken cancellationToken)
         {
-            await HttpDeleteAsync(UrlHelpers.Concat(BaseUrl, "del-config-variant"), body, cancellationToken);
+            await HttpDeleteAsync(UrlHelpers.Concat(BaseUrl, "drop-change-group-for-obj"), body, cancellationToken);
         }
 
-        public Task<ICollection<Welletec.Vertical.Loodsman.DataModels.GetVariantsForLinkOutputDto>> GetVariantsForLinkAsync(int linkId)
+        public Task<ICollection<Welletec.Vertical.Loodsman.GetVariantsForLinkOutputDto>> GetVariantsForLinkAsync(int linkId)
         {
             return GetVariantsForLinkAsync(linkId, CancellationToken.None);
         }
 
-        public async Task<ICollection<Welletec.Vertical.Loodsman.DataModels.GetVariantsForLinkOutputDto>> GetVariantsForLinkAsync(int linkId, CancellationToken cancellationToken)
+        public async Task<ICollection<Welletec.Vertical.Loodsman.GetVariantsForLinkOutputDto>> GetVariantsForLinkAsync(int linkId, CancellationToken cancellationToken)
         {
             var url_ = new System.Text.StringBuilder();
             url_.Append(UrlHelpers.Concat(BaseUrl, "get-variants-for-link?"));
             url_.Append(Uri.EscapeDataString("linkId") + "=").Append(Uri.EscapeDataString(ConvertToString(linkId, System.Globalization.CultureInfo.InvariantCulture)));
-            return await HttpGetAsync<ICollection<Welletec.Vertical.Loodsman.DataModels.GetVariantsForLinkOutputDto>>(url_.ToString(), cancellationToken);
+            return await HttpGetAsync<ICollection<Welletec.Vertical.Loodsman.GetVariantsForLinkOutputDto>>(url_.ToString(), cancellationToken);
         }
 
-        public Task<ICollection<Welletec.Vertical.Loodsman.DataModels.GetObjectsForVariantsOutputDto>> GetObjectsForVariantsAsync(string variantsIds)
+        public Task<ICollection<Welletec.Vertical.Loodsman.GetObjectsForVariantsOutputDto>> GetObjectsForVariantsAsync(string variantsIds)
         {
             return GetObjectsForVariantsAsync(variantsIds, CancellationToken.None);
         }
@@ -156,12 +157,12 @@ namespace Welletec.Vertical.Loodsman
         /// variantsIds is sent as one query value and escaped as a whole, so any separators inside
         /// it are percent-encoded. For example, "1,2" becomes "1%2C2".
         /// </summary>
-        public async Task<ICollection<Welletec.Vertical.Loodsman.DataModels.GetObjectsForVariantsOutputDto>> GetObjectsForVariantsAsync(string variantsIds, CancellationToken cancellationToken)
+        public async Task<ICollection<Welletec.Vertical.Loodsman.GetObjectsForVariantsOutputDto>> GetObjectsForVariantsAsync(string variantsIds, CancellationToken cancellationToken)
         {
             var url_ = new System.Text.StringBuilder();
             url_.Append(UrlHelpers.Concat(BaseUrl, "get-objects-for-variants?"));
             url_.Append(Uri.EscapeDataString("variantsIds") + "=").Append(Uri.EscapeDataString(ConvertToString(variantsIds, System.Globalization.CultureInfo.InvariantCulture)));
-            return await HttpGetAsync<ICollection<Welletec.Vertical.Loodsman.DataModels.GetObjectsForVariantsOutputDto>>(url_.ToString(), cancellationToken);
+            return await HttpGetAsync<ICollection<Welletec.Vertical.Loodsman.GetObjectsForVariantsOutputDto>>(url_.ToString(), cancellationToken);
         }
 
         public Task<ICollection<Welletec.Vertical.Loodsman.DataModels.GetObjectConfigListOutputDto>> GetObjectConfigListAsync(int versionId)
