@@ -22,7 +22,7 @@ namespace Welletec.Vertical.Core
         /// <summary>
         /// Не определено.
         /// </summary>
-        Unknown = 2,
+        Unknown = Both,
         /// <summary>
         /// Все.
         /// </summary>
@@ -54,15 +54,15 @@ namespace Welletec.Vertical.Core
         /// <summary>
         /// Снизу вверх.
         /// </summary>
-        BottomToTop = 10,
+        BottomToTop = Reverse,
         /// <summary>
         /// От себя к дочернему.
         /// </summary>
-        SelfToChild = 11,
+        SelfToChild = Direct,
         /// <summary>
         /// Вправо.
         /// </summary>
-        Right = 12,
+        Right = Direct,
         /// <summary>
         /// Этот объект.
         /// </summary>
@@ -74,11 +74,11 @@ namespace Welletec.Vertical.Core
         /// <summary>
         /// Один ко многим.
         /// </summary>
-        OneToMany = 15,
+        OneToMany = Reverse,
         /// <summary>
         /// Многие к одному.
         /// </summary>
-        ManyToOne = 16,
+        ManyToOne = Direct
     }
 
     /// <summary>

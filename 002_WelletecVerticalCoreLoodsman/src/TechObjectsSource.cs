@@ -1,7 +1,7 @@
 using System.Collections.Concurrent;
 using System.Text;
 using System.Text.Json;
-using Welletec.Vertical.Core.Measurements;
+using Welletec.Measurements;
 using Welletec.Vertical.Loodsman;
 using Welletec.Vertical.Polynom;
 
@@ -29,7 +29,7 @@ internal class TechObjectsSource : ITechObjectsSource
 	{
 		return await GetAllByType(type, cancellationToken);
 	}
-	async Task<IReadOnlyList<ITechObject>> ITechObjectsSource.GetAllByType(ITechObjectType type, IEnumerable<(string Name, string Value)> attributes, CancellationToken cancellationToken)
+	async Task<IReadOnlyList<ITechObject>> ITechObjectsSource.GetAllByType(ITechObjectType type, IEnumerable<(string, string)> attributes, CancellationToken cancellationToken)
 	{
 		return await GetAllByType(type, attributes, cancellationToken);
 	}
@@ -65,7 +65,7 @@ internal class TechObjectsSource : ITechObjectsSource
 	{
 		return await Exists(type, name, cancellationToken);
 	}
-	async Task<bool[]> ITechObjectsSource.Exist((ITechObjectType Type, string Name)[] objectsNames, CancellationToken cancellationToken)
+	async Task<bool[]> ITechObjectsSource.Exist((ITechObjectType type, string name)[] objectsNames, CancellationToken cancellationToken)
 	{
 		return await Exist(objectsNames, cancellationToken);
 	}
@@ -484,7 +484,7 @@ internal class TechObjectsSource : ITechObjectsSource
 		{
 			ITechObject parent = link.Object1;
 			// Если нет прав редактирования это не надо обрабатывать для всех родителей
-			if (parent.AccessLevel > AccessLevel.Read)
+			if (parent.AccessLevel > TechObjectAccessLevel.Read)
 			{
 				break;
 			}

@@ -1,6 +1,5 @@
 #nullable enable
 
-using Welletec.Vertical.Core.Internal;
 using Welletec.Vertical.Loodsman;
 using Resources = Welletec.Vertical.Core.Loodsman.Resources;
 

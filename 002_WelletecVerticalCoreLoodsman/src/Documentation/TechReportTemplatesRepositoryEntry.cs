@@ -1,6 +1,5 @@
-using Welletec.Vertical.Core.Loodsman.ProjectDocumentation;
 using Welletec.Vertical.Loodsman;
-using ILoodsmanRepository = Welletec.Vertical.Loodsman.ITechDataRepository;
+using ILoodsmanRepository = Welletec.Vertical.Core.ITechDataRepository;
 
 namespace Welletec.Vertical.Core.Loodsman.Documentation
 {

@@ -1,5 +1,5 @@
 using Welletec.Vertical.Loodsman;
-using ILoodsmanRepository = Welletec.Vertical.Loodsman.ITechDataRepository;
+using ILoodsmanRepository = Welletec.Vertical.Core.ITechDataRepository;
 
 namespace Welletec.Vertical.Core.Loodsman.Documentation
 {

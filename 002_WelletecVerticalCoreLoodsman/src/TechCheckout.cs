@@ -1,0 +1,128 @@
+using Welletec.Vertical.Loodsman;
+
+namespace Welletec.Vertical.Core.Loodsman;
+
+/// <summary>
+/// A checkout of the PLM; its name in the PLM is its id as text.
+/// </summary>
+internal class TechCheckout : ITechCheckout
+{
+    private readonly TechDataRepository _Repository;
+
+    public TechCheckout(TechCheckoutDto data, TechDataRepository repository)
+    {
+        _Repository = repository;
+        Id = data.Id;
+        Description = data.Description;
+        CreationDate = data.CreationDate;
+        ObjectId = data.ObjectId;
+    }
+
+    /// <inheritdoc />
+    public int Id { get; }
+
+    /// <inheritdoc />
+    public string Description { get; private set; }
+
+    /// <inheritdoc />
+    public DateTime CreationDate { get; }
+
+    /// <inheritdoc />
+    public int ObjectId { get; }
+
+    /// <summary>
+    /// Name of the checkout in the PLM.
+    /// </summary>
+    private string Name => Id.ToString();
+
+    /// <inheritdoc />
+    public async Task Connect(CancellationToken cancellationToken)
+    {
+        await _Repository.LoodsmanClient.CheckOut.ConnectToCheckOutAsync(Name, string.Empty, cancellationToken);
+        _Repository.Checkouts.SetCurrentId(Id);
+    }
+
+    /// <inheritdoc />
+    public Task Disconnect(CancellationToken cancellationToken)
+    {
+        // The PLM client has no call to leave a checkout: the session only stops taking it as current.
+        _Repository.Checkouts.OnDisconnected(this);
+        return Task.CompletedTask;
+    }
+
+    /// <inheritdoc />
+    public Task SaveChanges(CancellationToken cancellationToken)
+    {
+        // Every change is sent to the PLM as it is made and the PLM client has no separate save
+        // call, so saving only tells the checkout's clients.
+        _Repository.OnDataChanged(new TechDataChangedEventArgs(new ServerMessageDto(Id, ServerMessageType.CheckoutSaved, ToDto())));
+        return Task.CompletedTask;
+    }
+
+    /// <inheritdoc />
+    public async Task ApplyChanges(CancellationToken cancellationToken)
+    {
+        // The PLM client has no check-in call; the checkout is ended with the only call that
+        // ends one, which frees its objects.
+        await End(cancellationToken);
+        _Repository.OnDataChanged(new TechDataChangedEventArgs(new ServerMessageDto(Id, ServerMessageType.CheckoutSavedReturned, ToDto())));
+    }
+
+    /// <inheritdoc />
+    public async Task RejectChanges(CancellationToken cancellationToken)
+    {
+        await End(cancellationToken);
+        _Repository.OnDataChanged(new TechDataChangedEventArgs(new ServerMessageDto(Id, ServerMessageType.CheckoutRejected, ToDto())));
+    }
+
+    /// <inheritdoc />
+    public async Task AddObject(int objectId, CancellationToken cancellationToken)
+    {
+        var obj = await _Repository.Objects.GetById(objectId, cancellationToken);
+        if (obj?.CheckoutId == Id)
+        {
+            return;
+        }
+
+        if (obj?.CheckoutId > 0)
+        {
+            throw new InvalidOperationException(string.Format(Resources.ObjectIsAlreadyLockedInCheckout, obj.CheckoutId));
+        }
+
+        // The PLM client checks an object out only into a new checkout.
+        throw new InvalidOperationException(string.Format(Resources.CantCompleteOperation, Resources.NoCallToAddObjectToCheckout));
+    }
+
+    /// <inheritdoc />
+    public Task Rename(string name, CancellationToken cancellationToken)
+    {
+        // The PLM client has no call to rename a checkout; the name is the description kept here.
+        Description = name;
+        return Task.CompletedTask;
+    }
+
+    /// <inheritdoc />
+    public TechCheckoutDto ToDto()
+    {
+        return new TechCheckoutDto
+        {
+            Id = Id,
+            Description = Description,
+            CreationDate = CreationDate,
+            ObjectId = ObjectId
+        };
+    }
+
+    /// <summary>
+    /// Ends the checkout in the PLM.
+    /// </summary>
+    private async Task End(CancellationToken cancellationToken)
+    {
+        await _Repository.LoodsmanClient.CheckOut.CancelCheckOut2Async(new CheckOutInDbInputDto
+        {
+            CheckOutName = Name,
+            DbName = string.Empty
+        }, cancellationToken);
+        _Repository.Checkouts.OnEnded(this);
+    }
+}

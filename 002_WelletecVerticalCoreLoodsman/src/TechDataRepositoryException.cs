@@ -1,0 +1,17 @@
+namespace Welletec.Vertical.Core.Loodsman;
+
+/// <summary>
+/// Ошибка менеджера данных.
+/// </summary>
+public class TechDataRepositoryException : Exception
+{
+    public TechDataRepositoryException(string message)
+        : base(message)
+    {
+    }
+
+    public TechDataRepositoryException(string message, Exception innerException)
+        : base(message, innerException)
+    {
+    }
+}
