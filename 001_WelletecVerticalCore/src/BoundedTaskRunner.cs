@@ -103,8 +103,10 @@ public sealed class BoundedTaskRunner : IDisposable
             TaskContinuationOptions.ExecuteSynchronously,
             TaskScheduler.Default);
 
-        // Stored after scheduling, so a task that finishes at once can be removed before it is
-        // added and then stay in the set for good.
+        // Stored after scheduling: a task that finished at once has already run its removal, so it
+        // is taken out here, or the wait loops would wait on it for good.
         _Tasks[id] = task;
+        if (task.IsCompletedSuccessfully)
+            _Tasks.TryRemove(id, out _);
     }
 }

@@ -70,7 +70,7 @@ namespace Welletec.Vertical.Core
         /// <summary>
         /// Иерархическое.
         /// </summary>
-        Hierarchical = 14,
+        Hierarchical = Direct,
         /// <summary>
         /// Один ко многим.
         /// </summary>

@@ -149,7 +149,7 @@ namespace Welletec.Vertical.Reports.Builder
 		/// <param name="presentationModel">Экземпляр <see cref="PresentationModelDto"/>, представляющий модель отображения.</param>
 		/// <param name="cancellationToken">Токен отмены операции.</param>
 		/// <returns>Выполняющаяся задача.</returns>
-		public async Task AddPresentationModel(PresentationModelDto presentationModel, CancellationToken cancellationToken)
+		public async Task AddPresentationModel(PresentationModelDto presentationModel, CancellationToken cancellationToken = default)
 		{
 			var metaData = JsonSerializer.Serialize(presentationModel);
 			var filePath = Path.Combine(RepositoryPath, PRESENTATION_MODEL_FILE_NAME);
@@ -164,7 +164,7 @@ namespace Welletec.Vertical.Reports.Builder
 		/// <param name="context">Экземпляр <see cref="ReportBuilderContextExDto"/>, представляющий контекст построения отчета.</param>
 		/// <param name="cancellationToken">Токен отмены операции.</param>
 		/// <returns>Выполняющаяся задача.</returns>
-		public async Task AddReportBuilderContext(ReportBuilderContextExDto context, CancellationToken cancellationToken)
+		public async Task AddReportBuilderContext(ReportBuilderContextExDto context, CancellationToken cancellationToken = default)
 		{
 			var metaData = JsonSerializer.Serialize(context);
 			var filePath = Path.Combine(RepositoryPath, CONTEXT_FILE_NAME);
@@ -177,7 +177,7 @@ namespace Welletec.Vertical.Reports.Builder
 		/// <param name="configuration">Экземпляр <see langword="string"/>, представляющий конфигурацию построения отчета.</param>
 		/// <param name="cancellationToken">Токен отмены операции.</param>
 		/// <returns>Выполняющаяся задача.</returns>
-		public async Task AddReportBuilderConfiguration(string configuration, CancellationToken cancellationToken)
+		public async Task AddReportBuilderConfiguration(string configuration, CancellationToken cancellationToken = default)
 		{
 			var filePath = Path.Combine(RepositoryPath, BUILDER_CONFIGURATION_FILE_NAME);
 			await File.WriteAllTextAsync(filePath, configuration, cancellationToken);

@@ -855,5 +855,30 @@ namespace Welletec.Vertical.Web.Administration {
         ///  Looks up a localized string similar to Версия текущего хранилища:.
         /// </summary>
         public static string DistributiveModelFileVersion => GetString("DistributiveModelFileVersion", string.Empty);
+
+        /// <summary>
+        ///  Looks up a localized string similar to AdminTask_RestoreReportBuilderConfiguration.
+        /// </summary>
+        public static string RestoreReportBuilderConfigurationAction => GetString("RestoreReportBuilderConfigurationAction", string.Empty);
+
+        /// <summary>
+        ///  Looks up a localized string similar to Can&apos;t restore report builder configuration from file.
+        /// </summary>
+        public static string CantRestoreReportBuilderConfiguration => GetString("CantRestoreReportBuilderConfiguration", string.Empty);
+
+        /// <summary>
+        ///  Looks up a localized string similar to Saving report builder configuration..
+        /// </summary>
+        public static string SavingReportBuilderConfiguration => GetString("SavingReportBuilderConfiguration", string.Empty);
+
+        /// <summary>
+        ///  Looks up a localized string similar to Downloading report builder configuration from file..
+        /// </summary>
+        public static string DownloadReportBuilderConfigurationFromFile => GetString("DownloadReportBuilderConfigurationFromFile", string.Empty);
+
+        /// <summary>
+        ///  Looks up a localized string similar to Distributive report builder configuration file not found..
+        /// </summary>
+        public static string DistributiveReportBuilderConfigurationFileNotFound => GetString("DistributiveReportBuilderConfigurationFileNotFound", string.Empty);
     }
 }

@@ -55,6 +55,12 @@ internal static class Globals
 	public static readonly int BatchSize = 10;
 
 	/// <summary>
+	/// The folder of the distribution files that the administration actions restore from, relative to
+	/// the working directory.
+	/// </summary>
+	public static readonly string RestoreFilesPath = "./RestoreFiles";
+
+	/// <summary>
 	/// Свойства сериализатора JSON по умолчанию
 	/// </summary>
 	public static readonly JsonSerializerOptions DefaultJsonSerializerOptions = new()

@@ -22,7 +22,7 @@ public class TechReportTemplateAttributeDto
     ///     Тип значения атрибута
     /// </summary>
     [JsonPropertyName("valueType")]
-    public TechReportTemplateAttributeValueType ValueType { get; set; }
+    public Welletec.Reports.TechReportBuilderAttributeValueType ValueType { get; set; }
 
     /// <summary>
     ///     Значение по умолчанию
@@ -47,4 +47,20 @@ public class TechReportTemplateAttributeDto
     /// </summary>
     [JsonPropertyName("valueList")]
     public List<string> AllowableValues { get; set; } = new();
+
+    /// <summary>
+    ///     Описание атрибута шаблона отчета; значение по умолчанию — текущее значение атрибута в
+    ///     инвариантной записи
+    /// </summary>
+    public static TechReportTemplateAttributeDto Create(Welletec.Reports.Attribute attribute) => new()
+    {
+        Name = attribute.Name,
+        DisplayName = attribute.DisplayName,
+        // The engine's value types carry the same numbers as TechReportBuilderAttributeValueType.
+        ValueType = (Welletec.Reports.TechReportBuilderAttributeValueType)attribute.ValueType,
+        DefaultValue = System.Convert.ToString(attribute.Value, System.Globalization.CultureInfo.InvariantCulture) ?? string.Empty,
+        MinValue = attribute.MinValue,
+        MaxValue = attribute.MaxValue,
+        AllowableValues = attribute.AllowableValues.ToList()
+    };
 }

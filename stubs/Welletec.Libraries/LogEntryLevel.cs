@@ -7,6 +7,7 @@ namespace Welletec;
 public enum LogEntryLevel
 {
     Information,
+    Warning,
     Error,
     Critical,
     Fatal

@@ -9,9 +9,9 @@ using Welletec.Common.Web;
 using Welletec.Common.Web.Client;
 using Welletec.Common.Web.DataModels;
 using Welletec.Common.Web.Profiles;
-using Resources = Welletec.Vertical.Web.Administration.Resources;
 
 namespace Welletec.Vertical.Web.Administration.Actions;
+using Resources = Welletec.Vertical.Web.Administration;
 
 /// <summary>
 /// Restores the model from ./RestoreFiles/Model/Model.json into the current database profile and
