@@ -1,4 +1,4 @@
-namespace Welletec.Vertical.Core.Loodsman;
+namespace Welletec.Vertical.Core;
 
 /// <summary>
 /// Ошибка менеджера данных.

@@ -872,7 +872,7 @@ namespace Welletec.Vertical.Web.Server
             var helper = new TechnologyContentHelper(_Repository);
 
             // Получаем комплексы и сборки из ТП.
-            var result = await helper.CollectMainObjects(technology, cancellationToken);
+            List<(ITechObject technology, ITechObject mainObject)> result = await helper.CollectMainObjects(technology, cancellationToken);
 
             // Получаем комплексы и сборки, не попавшие ТП, но вошедшие в состав выпускаемых документов (оригиналы или ТУ).
             var additionalMainObjectIds = documents

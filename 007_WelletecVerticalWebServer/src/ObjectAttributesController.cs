@@ -250,8 +250,8 @@ public class ObjectAttributesController : ControllerBase
         // An empty name list means every attribute of the type that has a binding. Named
         // attributes without a binding are silently dropped.
         var attributesTypes = data.Names.Any()
-            ? obj.Type.Attributes.Where(item => data.Names.Contains(item.AttributeType.Name) && item.Binding.Type != BindingTypes.None).ToList()
-            : obj.Type.Attributes.Where(item => item.Binding.Type != BindingTypes.None).ToList();
+            ? obj.Type.Attributes.Where(item => data.Names.Contains(item.AttributeType.Name) && item.Binding.Type != TechAttributeTypeBindingType.NotBound).ToList()
+            : obj.Type.Attributes.Where(item => item.Binding.Type != TechAttributeTypeBindingType.NotBound).ToList();
 
         var commonOperationType = _Repository.Model.ObjectsTypes.GetByName(_COMMON_OPERATION_TYPE);
         // Operations linked through the template-operation link lose their "ttpOperLinkLock"

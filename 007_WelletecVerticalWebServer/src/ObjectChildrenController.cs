@@ -1051,7 +1051,7 @@ namespace Welletec.Vertical.Web.Server
                     // the new link are skipped. The templated path ignores obj.Attributes.
                     foreach (var attribute in obj.Attributes)
                     {
-                        var attr = await link.Attributes.GetById(attribute.Id, cancellationToken);
+                        var attr = (await link.Attributes.GetAll(cancellationToken)).FirstOrDefault(item => item.Id == attribute.Id);
                         if (attr != null)
                         {
                             await attr.SetValue(attribute.Value, cancellationToken);

@@ -45,7 +45,7 @@ public class ObjectsGatheringController : ControllerBase
     [ProducesResponseType(StatusCodes.Status200OK)]
     [ProducesResponseType(typeof(ProblemDetails), StatusCodes.Status404NotFound)]
     [ProducesResponseType(typeof(ProblemDetails), StatusCodes.Status422UnprocessableEntity)]
-    public async Task<ActionResult<IReadOnlyList<AddGatheringResponseDto>>> AddGathering([Microsoft.AspNetCore.Mvc.FromHeader(Name = "tech-data-context")] TechDataContextDto context, [Microsoft.AspNetCore.Mvc.FromRoute] int id, [FromBody] AddGatheringRequestDto data, CancellationToken cancellationToken)
+    public async Task<ActionResult<IReadOnlyList<AddGatheringResponseDto>>> AddGathering([Microsoft.AspNetCore.Mvc.FromHeader(Name = "tech-data-context")] TechDataContextDto context, [Microsoft.AspNetCore.Mvc.FromRoute] int id, [FromBody] AddObjectsGatheringRequestDto data, CancellationToken cancellationToken)
     {
         // The action is checked against the enum before any repository work, so an undefined
         // number fails fast with 422.

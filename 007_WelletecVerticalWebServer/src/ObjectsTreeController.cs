@@ -718,7 +718,7 @@ namespace Welletec.Vertical.Web.Server
             }
 
             var entries = await _Repository.BatchOperations.GetAllLinksEntries(
-                [.. links.Select(item => item.Link)],
+                [.. links.Select(item => item.Link)], null,
                 cancellationToken: cancellationToken);
             if (entries.Any())
             {

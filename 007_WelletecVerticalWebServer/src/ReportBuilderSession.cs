@@ -257,7 +257,7 @@ namespace Welletec.Vertical.Web.Server
             // entries.
             _Process.Kill();
             _TaskLogEntries.Clear();
-            _ReportBuilderSessionRepository.DeleteSessionData(SessionId);
+            _ReportBuilderSessionRepository.DeleteSessionData(SessionId, default);
             Faulted?.Invoke(this, EventArgs.Empty);
 
             Dispose();

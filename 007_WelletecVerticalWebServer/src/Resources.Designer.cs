@@ -383,6 +383,8 @@ namespace Welletec.Vertical.Web.Server {
 
         public static string FailedToCreateLinkEntries => GetString("FailedToCreateLinkEntries", string.Empty);
 
+        public static string FailedToCreateLink => GetString("FailedToCreateLink", string.Empty);
+
         public static string FailedToReadReportBuilderPresentationModel => GetString("FailedToReadReportBuilderPresentationModel", string.Empty);
 
         public static string FailedToGetReportBuilderConfiguration => GetString("FailedToGetReportBuilderConfiguration", string.Empty);

@@ -48,7 +48,7 @@ namespace Welletec.Vertical.Web.Server
 			// fire-and-forget, so send failures are not seen by the event raiser.
 			_SourceRepository.DataChanged += async ( _, args ) =>
 			{
-				await clientsNotificationService.SendMessage( args.Data );
+				await clientsNotificationService.SendMessage( args.Data, default );
 			};
 		}
 

@@ -126,7 +126,7 @@ public class TechSettingsManager
             try
             {
                 var node = await profile.EnsureNodeAsync([databaseName, "Documentation"], cancellationToken);
-                var parameter = await node.Parameters.EnsureAsync(new() { Name = nameof(DocumentationParametersDto.Parameters), Value = string.Empty, ValueType = ProfileParameterValueType.String }, cancellationToken);
+                var parameter = await node.Parameters.EnsureAsync(new() { Name = nameof(GlobalParametersGroupDto.Parameters), Value = string.Empty, ValueType = ProfileParameterValueType.String }, cancellationToken);
                 // Round-tripping through the DTO keeps only the fields DocumentationParametersDto
                 // knows before the value is stored as JSON text.
                 var docSettingsObj = docGroup.Parameters.Deserialize<DocumentationParametersDto>() ?? new();

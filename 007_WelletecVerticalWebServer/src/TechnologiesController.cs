@@ -446,7 +446,7 @@ class TechnologiesController : ControllerBase
     {
       // Deletion is silent, and each per-object outcome, with its errors, goes back to the caller
       // and does not fail the request.
-      var deleteResult = await _Repository.Objects.Delete(technologyOperationsLinks, silent: true, cancellationToken);
+      var deleteResult = await _Repository.Objects.Delete(technologyOperationsLinks, recursive: true, cancellationToken);
       result = [.. deleteResult.Select(item => new DeleteObjectResponseDto()
       {
         Object = item.Object,

@@ -22,4 +22,10 @@ public class VerifyObjectRequestDto
     /// </summary>
     [JsonPropertyName("withChildren")]
     public bool WithChildren { get; set; } = false;
+
+    /// <summary>
+    ///     Дерево проверяемых объектов (если не задано, проверяются объекты связей объекта)
+    /// </summary>
+    [JsonPropertyName("model")]
+    public TechObjectsTreeItemDto? Model { get; set; }
 }
