@@ -36,10 +36,10 @@ namespace Welletec.Vertical.Web.Administration
                 await AddParameterToNodeAsync(templateNode, "Id", modelJson["id"]?.GetValue<string>() ?? string.Empty, ProfileParameterValueType.String, cancellationToken);
                 await AddParameterToNodeAsync(templateNode, "DisplayName", modelJson["displayName"]?.GetValue<string>() ?? string.Empty, ProfileParameterValueType.String, cancellationToken);
                 await AddParameterToNodeAsync(templateNode, "Description", modelJson["description"]?.GetValue<string>() ?? string.Empty, ProfileParameterValueType.String, cancellationToken);
-                // Boolean flags are stored as the text "1" or "0"; a missing flag is written as
+                // Boolean flags are stored as Int "1" or "0", as the server reads them; a missing flag is written as
                 // "0".
-                await AddParameterToNodeAsync(templateNode, "IsSystem", (modelJson["isSystem"]?.GetValue<bool>() ?? false) ? "1" : "0", ProfileParameterValueType.Bool, cancellationToken);
-                await AddParameterToNodeAsync(templateNode, "IsVisible", (modelJson["isVisible"]?.GetValue<bool>() ?? false) ? "1" : "0", ProfileParameterValueType.Bool, cancellationToken);
+                await AddParameterToNodeAsync(templateNode, "IsSystem", (modelJson["isSystem"]?.GetValue<bool>() ?? false) ? "1" : "0", ProfileParameterValueType.Int, cancellationToken);
+                await AddParameterToNodeAsync(templateNode, "IsVisible", (modelJson["isVisible"]?.GetValue<bool>() ?? false) ? "1" : "0", ProfileParameterValueType.Int, cancellationToken);
 
                 // Items are kept as raw JSON text; a missing array is stored as "[]" so readers
                 // always get a valid array.
