@@ -177,6 +177,7 @@ namespace Welletec.Vertical.Web.Server
                 // Link and Filter are set on the calling thread. The task only fills in name,
                 // assigned ids and dynamic status, so the tasks never touch the dtos list itself.
                 treeItemDto.Link = link.Link.ToDto();
+                treeItemDto.Order = link.Link.Order;
                 if (!string.IsNullOrEmpty(link.Filter))
                 {
                     treeItemDto.Filter = link.Filter;

@@ -308,8 +308,9 @@ namespace Welletec.Vertical.Web.Server
                         if (typeFound is false)
                             return false;
                     }
-                    if (data.ObjectsStates.Any() && obj.State is not null)
-                        return data.ObjectsStates.Contains(obj.State.Name);
+                    var linkedObject = data.ReverseDirection ? link.Object1 : link.Object2;
+                    if (data.ObjectsStates.Any() && linkedObject.State is not null)
+                        return data.ObjectsStates.Contains(linkedObject.State.Name);
                     return true;
                 }).ToList();
 
