@@ -62,16 +62,15 @@ internal class TechCheckout : ITechCheckout
     /// <inheritdoc />
     public async Task ApplyChanges(CancellationToken cancellationToken)
     {
-        // The PLM client has no check-in call; the checkout is ended with the only call that
-        // ends one, which frees its objects.
-        await End(cancellationToken);
+        // Check-in writes the checkout's changes to the database and frees its objects.
+        await End(true, cancellationToken);
         _Repository.OnDataChanged(new TechDataChangedEventArgs(new ServerMessageDto(Id, ServerMessageType.CheckoutSavedReturned, ToDto())));
     }
 
     /// <inheritdoc />
     public async Task RejectChanges(CancellationToken cancellationToken)
     {
-        await End(cancellationToken);
+        await End(false, cancellationToken);
         _Repository.OnDataChanged(new TechDataChangedEventArgs(new ServerMessageDto(Id, ServerMessageType.CheckoutRejected, ToDto())));
     }
 
@@ -89,8 +88,7 @@ internal class TechCheckout : ITechCheckout
             throw new InvalidOperationException(string.Format(Resources.ObjectIsAlreadyLockedInCheckout, obj.CheckoutId));
         }
 
-        // The PLM client checks an object out only into a new checkout.
-        throw new InvalidOperationException(string.Format(Resources.CantCompleteOperation, Resources.NoCallToAddObjectToCheckout));
+        await _Repository.LoodsmanClient.CheckOut.AddToCheckOutAsync(Name, obj!.Type.Name, obj.Name, obj.Version, cancellationToken);
     }
 
     /// <inheritdoc />
@@ -114,15 +112,16 @@ internal class TechCheckout : ITechCheckout
     }
 
     /// <summary>
-    /// Ends the checkout in the PLM.
+    /// Ends the checkout in the PLM: checked in (apply) or cancelled.
     /// </summary>
-    private async Task End(CancellationToken cancellationToken)
+    private async Task End(bool apply, CancellationToken cancellationToken)
     {
-        await _Repository.LoodsmanClient.CheckOut.CancelCheckOut2Async(new CheckOutInDbInputDto
+        var body = new CheckOutInDbInputDto
         {
             CheckOutName = Name,
             DbName = string.Empty
-        }, cancellationToken);
+        };
+        await (apply ? _Repository.LoodsmanClient.CheckOut.CheckInAsync(body, cancellationToken) : _Repository.LoodsmanClient.CheckOut.CancelCheckOut2Async(body, cancellationToken));
         _Repository.Checkouts.OnEnded(this);
     }
 }

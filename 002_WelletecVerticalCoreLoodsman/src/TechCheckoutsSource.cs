@@ -3,7 +3,7 @@ using Welletec.Vertical.Loodsman;
 namespace Welletec.Vertical.Core.Loodsman;
 
 /// <summary>
-/// Checkouts of the PLM. The PLM client can only create, connect to and cancel a checkout, so the
+/// Checkouts of the PLM. The PLM client can create, connect to, add to, check in and cancel a checkout, but not list them, so the
 /// checkouts are known from those calls and from the checkout id that every object version carries.
 /// </summary>
 internal class TechCheckoutsSource : ITechCheckoutsSource

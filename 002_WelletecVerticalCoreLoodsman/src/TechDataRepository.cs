@@ -28,6 +28,11 @@ internal class TechDataRepository : ITechDataRepository
         PolynomClient = polynomClient;
         Model = model;
         Context = new TechDataContext(context, user, this);
+        // Сеанс PLM работает в выборке контекста только после подключения к ней.
+        if (Context.CheckoutId > 0)
+        {
+            loodsmanClient.CheckOut.ConnectToCheckOutAsync(Context.CheckoutId.ToString(), string.Empty, CancellationToken.None).GetAwaiter().GetResult();
+        }
 
         Objects = new TechObjectsSource(this);
         ObjectsStaticLinks = new TechObjectsStaticLinksSource(this);

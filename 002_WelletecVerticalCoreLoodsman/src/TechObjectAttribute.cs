@@ -86,8 +86,9 @@ namespace Welletec.Vertical.Core.Loodsman
             {
                 case ComplexValueType.Boolean:
                 case ComplexValueType.String:
+                case ComplexValueType.DateTime:
                 case ComplexValueType.Guid:
-                    // Boolean, String and Guid values are sent as their default string form, with
+                    // Boolean, String, DateTime and Guid values are sent as their default string form, with
                     // no unit.
                     stringValue = value.ToString();
                     break;
@@ -152,6 +153,7 @@ namespace Welletec.Vertical.Core.Loodsman
                     break;
 
                 case ComplexValueType.Blob:
+                case ComplexValueType.Binary:
                     // Blob values skip the text update and the display-text step entirely: the
                     // bytes go to the server as file content and the method returns here.
                     await this.Object.Repository.LoodsmanClient.Pdm.UploadAttributeValueFromFileAsync(this.Object.Id, this.ObjectTypeAttribute.AttributeType.Name, false, value.ToByteArray(), cancellationToken);

@@ -310,6 +310,7 @@ internal class TechObjectAttributesSource : ITechObjectAttributesSource
       case ComplexValueType.MetafileImage:
       case ComplexValueType.PdfDocument:
       case ComplexValueType.PictureAttribute:
+      case ComplexValueType.Binary:
         var attributeName =  _Owner.Repository.Model.AttributesTypes.GetById(attr.AttributeTypeId)?.Name ?? string.Empty;
         // Images and documents are fetched as blobs by attribute name, and only the first blob
         // returned is used.
@@ -323,10 +324,10 @@ internal class TechObjectAttributesSource : ITechObjectAttributesSource
         try
         {
           // Other image and document types are base64 text whose UTF-8 content is itself base64,
-          // so they are decoded twice. PictureAttribute data is decoded once; arr is then unused,
+          // so they are decoded twice. PictureAttribute and Binary data are decoded once; arr is then unused,
           // but it still has to be valid base64.
           var arr = Convert.FromBase64String(blobValue.Data);
-          var arr2 = Convert.FromBase64String(attr.ValueType == ComplexValueType.PictureAttribute
+          var arr2 = Convert.FromBase64String(attr.ValueType is ComplexValueType.PictureAttribute or ComplexValueType.Binary
                                                 ? blobValue.Data
                                                 : System.Text.Encoding.UTF8.GetString(arr));
           attr.Value = Welletec.ComplexValues.ComplexValueFactory.CreateFromByteArray(attr.ValueType, arr2);

@@ -44,6 +44,28 @@ public class LoodsmanCheckOutClient : LoodsmanClientBase
     }
 
     /// <summary>
+    /// Checks the object out into the checkout named.
+    /// </summary>
+    public async Task AddToCheckOutAsync(string checkOutName, string typeName, string product, string version, CancellationToken cancellationToken)
+    {
+        StringBuilder sb = new StringBuilder();
+        sb.Append(UrlHelpers.Concat(BaseUrl, "add-to-check-out?"));
+        sb.Append(Uri.EscapeDataString("checkOutName")).Append('=').Append(Uri.EscapeDataString(ConvertToString(checkOutName, CultureInfo.InvariantCulture) ?? "")).Append('&');
+        sb.Append(Uri.EscapeDataString("typeName")).Append('=').Append(Uri.EscapeDataString(ConvertToString(typeName, CultureInfo.InvariantCulture) ?? "")).Append('&');
+        sb.Append(Uri.EscapeDataString("product")).Append('=').Append(Uri.EscapeDataString(ConvertToString(product, CultureInfo.InvariantCulture) ?? "")).Append('&');
+        sb.Append(Uri.EscapeDataString("version")).Append('=').Append(Uri.EscapeDataString(ConvertToString(version, CultureInfo.InvariantCulture) ?? ""));
+        await HttpPostAsync(sb.ToString(), string.Empty, cancellationToken);
+    }
+
+    /// <summary>
+    /// Checks the checkout in: its changes are written to the database and its objects freed.
+    /// </summary>
+    public async Task CheckInAsync(CheckOutInDbInputDto body, CancellationToken cancellationToken)
+    {
+        await HttpPostAsync(UrlHelpers.Concat(BaseUrl, "check-in"), body, cancellationToken);
+    }
+
+    /// <summary>
     /// Cancels the checkout, dropping its changes.
     /// </summary>
     public async Task CancelCheckOut2Async(CheckOutInDbInputDto body, CancellationToken cancellationToken)

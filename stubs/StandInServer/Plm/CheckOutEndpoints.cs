@@ -1,4 +1,4 @@
-// Stand-in for the PLM server's web API: the CheckOut area (creating, connecting to and cancelling checkouts).
+// Stand-in for the PLM server's web API: the CheckOut area (creating, connecting to, adding to, checking in and cancelling checkouts).
 using Microsoft.AspNetCore.Mvc;
 using Welletec.Vertical.Loodsman;
 
@@ -51,24 +51,59 @@ public static class CheckOutEndpoints
                     checkout.Users.Add(user);
                 }
 
+                // The session (the client's cookies) works in the checkout from now on.
+                context.Response.Cookies.Append(PlmServer.CheckoutCookie, checkout.Id.ToString());
                 return Results.Ok();
             }
         });
 
-        // Cancels the checkout: it is removed and its objects are unlocked.
-        api.MapPost("/cancel-check-out-2", (PlmStore store, [FromBody] CheckOutInDbInputDto body) =>
+        // Checks the object out into the checkout named.
+        api.MapPost("/add-to-check-out", (PlmStore store, string checkOutName, string typeName, string product, string version) =>
         {
             lock (store.Sync)
             {
-                CheckoutRecord checkout = store.CheckoutByName(body.CheckOutName, body.DbName);
-                foreach (VersionRecord version in store.Versions.Where(item => item.LockId == checkout.Id))
+                CheckoutRecord checkout = store.CheckoutByName(checkOutName, string.Empty);
+                VersionRecord target = store.FindVersion(typeName, product, version);
+                if (target.LockId != 0 && target.LockId != checkout.Id)
                 {
-                    version.LockId = 0;
+                    throw PlmStore.BadRequest($"Объект '{target.Product}' уже взят в выборку {target.LockId}");
                 }
 
-                store.Checkouts.Remove(checkout);
+                target.LockId = checkout.Id;
+                if (!checkout.VersionIds.Contains(target.Id))
+                {
+                    checkout.VersionIds.Add(target.Id);
+                }
+
                 return Results.Ok();
             }
         });
+
+        // Checks the checkout in: the values its objects got in it become theirs, and it ends as a cancel does.
+        api.MapPost("/check-in", (PlmStore store, [FromBody] CheckOutInDbInputDto body) => End(store, body, true));
+
+        // Cancels the checkout: it is removed, its objects are unlocked and the values they got in it dropped.
+        api.MapPost("/cancel-check-out-2", (PlmStore store, [FromBody] CheckOutInDbInputDto body) => End(store, body, false));
+    }
+
+    private static IResult End(PlmStore store, CheckOutInDbInputDto body, bool apply)
+    {
+        lock (store.Sync)
+        {
+            CheckoutRecord checkout = store.CheckoutByName(body.CheckOutName, body.DbName);
+            foreach (VersionRecord version in store.Versions.Where(item => item.LockId == checkout.Id))
+            {
+                if (apply && version.CheckoutAttributes != null)
+                {
+                    version.Attributes = version.CheckoutAttributes;
+                }
+
+                version.CheckoutAttributes = null;
+                version.LockId = 0;
+            }
+
+            store.Checkouts.Remove(checkout);
+            return Results.Ok();
+        }
     }
 }

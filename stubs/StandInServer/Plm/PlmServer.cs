@@ -8,6 +8,11 @@ public static class PlmServer
     public static void Map(WebApplication app)
     {
         RouteGroupBuilder api = app.MapGroup("/api/v5");
+        api.AddEndpointFilter((context, next) =>
+        {
+            SessionCheckout.Value = int.TryParse(context.HttpContext.Request.Cookies[CheckoutCookie], out int id) ? id : 0;
+            return next(context);
+        });
         MetadataEndpoints.Map(api);
         ObjectInfoEndpoints.Map(api.MapGroup("/ObjectInfo"));
         EditObjectEndpoints.Map(api.MapGroup("/EditObject"));
@@ -17,6 +22,16 @@ public static class PlmServer
         OrgStructureEndpoints.Map(api);
         ConfigurationEndpoints.Map(api);
     }
+
+    /// <summary>
+    /// The cookie that keeps the checkout a session connected to (connect-to-check-out sets it).
+    /// </summary>
+    public const string CheckoutCookie = "plm-checkout";
+
+    /// <summary>
+    /// The checkout the session of the current request works in, 0 if none.
+    /// </summary>
+    public static readonly AsyncLocal<int> SessionCheckout = new();
 
     /// <summary>
     /// The name of the caller: the name claim of the bearer token the request carries (read, not checked:

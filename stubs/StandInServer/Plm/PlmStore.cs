@@ -287,7 +287,22 @@ public class VersionRecord
 
     public string Modifier { get; set; }
 
-    public Dictionary<string, AttributeValue> Attributes { get; set; } = new();
+    private Dictionary<string, AttributeValue> _attributes = new();
+
+    /// <summary>
+    /// The values: inside the session of the checkout holding the version, its own copy (kept apart until check-in).
+    /// </summary>
+    public Dictionary<string, AttributeValue> Attributes
+    {
+        get => LockId != 0 && LockId == PlmServer.SessionCheckout.Value ? CheckoutAttributes ??= PlmStore.CopyValues(_attributes) : _attributes;
+        set => _attributes = value;
+    }
+
+    /// <summary>
+    /// The values as the checkout holding the version changed them, null if it did not read or change them.
+    /// </summary>
+    [System.Text.Json.Serialization.JsonIgnore]
+    public Dictionary<string, AttributeValue> CheckoutAttributes { get; set; }
 
     public List<FileRecord> Files { get; set; } = new();
 }

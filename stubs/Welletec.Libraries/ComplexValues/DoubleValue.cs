@@ -48,7 +48,17 @@ public class DoubleValue : ComplexValue
     internal override void Load(byte[] data) =>
         _Value = data.Length == 0 ? null : BinaryPrimitives.ReadDoubleLittleEndian(data);
 
-    internal override void Load(JsonNode node) => _Value = node is null ? null : JsonText.ReadNumber<double>(node);
+    /// <summary>
+    /// Reads a number, or a number in a unit: {"value": n, "measurementUnitId": "unit id"}.
+    /// </summary>
+    internal override void Load(JsonNode node)
+    {
+        MeasurementUnitId = (node as JsonObject)?["measurementUnitId"]?.GetValue<string>();
+        node = node is JsonObject inUnit ? inUnit["value"] : node;
+        _Value = node is null ? null : JsonText.ReadNumber<double>(node);
+    }
 
-    internal override JsonNode ToJson() => _Value.HasValue ? JsonValue.Create(_Value.Value) : null;
+    internal override JsonNode ToJson() => !_Value.HasValue ? null
+        : string.IsNullOrEmpty(MeasurementUnitId) ? JsonValue.Create(_Value.Value)
+        : new JsonObject { ["value"] = _Value.Value, ["measurementUnitId"] = MeasurementUnitId };
 }
