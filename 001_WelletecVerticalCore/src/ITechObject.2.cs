@@ -57,11 +57,11 @@ namespace Welletec.Vertical.Core
         /// <summary>
         /// Не шаблонированный объект (нет технологии).
         /// </summary>
-        None = 3,
+        None = Normal,
         /// <summary>
         /// Не шаблонированный.
         /// </summary>
-        NotTemplated = 4,
+        NotTemplated = Normal,
         /// <summary>
         /// Не шаблонированный (то же, что <see cref="NotTemplated"/>).
         /// </summary>
@@ -81,11 +81,11 @@ namespace Welletec.Vertical.Core
         /// <summary>
         /// Вариативная технология.
         /// </summary>
-        Variative = 8,
+        Variative = Prototype,
         /// <summary>
         /// Простая технология.
         /// </summary>
-        Simple = 9,
+        Simple = Variant,
         /// <summary>
         /// Производная технология.
         /// </summary>
@@ -101,7 +101,7 @@ namespace Welletec.Vertical.Core
         /// <summary>
         /// Базовая технология.
         /// </summary>
-        BaseTechnology = 13,
+        BaseTechnology = Variant,
         /// <summary>
         /// По шаблону.
         /// </summary>
@@ -194,7 +194,7 @@ namespace Welletec.Vertical.Core
         /// <summary>
         /// Объект в изменении.
         /// </summary>
-        ObjectInChanged = 8,
+        ObjectInChanged = Changed,
     }
 
 

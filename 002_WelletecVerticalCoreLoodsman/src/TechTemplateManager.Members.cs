@@ -35,6 +35,12 @@ namespace Welletec.Vertical.Core.Loodsman
         /// <inheritdoc />
         public async Task<TechTemplatedType> GetTechnologyTemplatedType(ITechObject technology, CancellationToken cancellationToken)
         {
+            // Шаблонная технология - объект типа с маркером "TechTemplatedType" (значение - имя члена перечисления).
+            if (Enum.TryParse<TechTemplatedType>(technology?.Type.Markers?.GetByName("TechTemplatedType")?.Value?.ToString(), out var markedType))
+            {
+                return markedType;
+            }
+
             var linkTypeName = GetConstantValue(PrototypeVariativeLinkTypeConstant);
             if (technology == null || string.IsNullOrEmpty(linkTypeName))
             {

@@ -199,7 +199,7 @@ namespace Welletec.Vertical.Web.Server
 
                 if (target.IsReadOnly)
                 {
-                    throw new InvalidOperationException(Resources.ObjectIsReadonly);
+                    throw new InvalidOperationException(Resources.ObjectIsReadOnly);
                 }
 
                 // A workshop is checked through its first linked technology rather than by itself.

@@ -100,7 +100,7 @@ namespace Welletec.Vertical.Web.Server
             // The prototype type must allow a one-to-many link of the prototype-variant type to
             // its own type. Variants are objects of the prototype's type, so without such a rule
             // no variant could be linked.
-            if (_Repository.Model.ObjectsTypesLinks.Find(prototype.Type.Id, prototype.Type.Id, prototypeVariativeLinkType.Id, TechObjectsTypesLinkDirection.OneToMany).Count == 0)
+            if (_Repository.Model.ObjectsTypesLinks.Find(prototype.Type.Id, prototype.Type.Id, prototypeVariativeLinkType.Id, TechObjectsTypesLinkDirection.Direct).Count == 0)
             {
                 return Problem(string.Format(Resources.LinkIsMissingOrNotConfiguredInModel, _PROTOTYPE_VARIATIVE_LINK_TYPE), null, StatusCodes.Status422UnprocessableEntity);
             }
@@ -118,7 +118,7 @@ namespace Welletec.Vertical.Web.Server
             }
 
             // получение дочерних объектов прототипа
-            var childrenObjects = await prototype.Links.GetAllByDirection(TechObjectsTypesLinkDirection.OneToMany, cancellationToken);
+            var childrenObjects = await prototype.Links.GetAllByDirection(TechObjectsTypesLinkDirection.Direct, cancellationToken);
 
             // выбор ON_EZY-ссылок
             var onEZYLinks = childrenObjects.Where(item => IsExternal(item.Object2)).ToList();
@@ -138,7 +138,7 @@ namespace Welletec.Vertical.Web.Server
 
             // ограничения по типу связей для ДСЕ
 
-            var dsesErrors = dses.Where(dse => _Repository.Model.ObjectsTypesLinks.Find(prototype.Type.Id, dse.Type.Id, dseLinkType.Id, TechObjectsTypesLinkDirection.OneToMany)?.Count == 0);
+            var dsesErrors = dses.Where(dse => _Repository.Model.ObjectsTypesLinks.Find(prototype.Type.Id, dse.Type.Id, dseLinkType.Id, TechObjectsTypesLinkDirection.Direct)?.Count == 0);
 
             // A part fails when the model has no prototype-to-part link rule for its type. The
             // `?.Count == 0` test treats a null result from Find as allowed, not as missing. All

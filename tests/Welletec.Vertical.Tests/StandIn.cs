@@ -4,6 +4,10 @@ using StandInServer;
 using Welletec.Vertical.Loodsman;
 using Xunit;
 
+// The servers share the process's environment (WELLETEC_CAS_URL) and the report builder's temporary folder, which each
+// server clears at its start: the test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Welletec.Vertical.Tests;
 
 /// <summary>

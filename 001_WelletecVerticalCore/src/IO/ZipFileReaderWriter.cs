@@ -1415,6 +1415,18 @@ namespace Welletec.Vertical.Core.IO
 
         private static void WriteMarkerValue(Stream stream, object? value)
         {
+            // A model read from JSON (restore files) carries marker values as JsonElement.
+            if (value is System.Text.Json.JsonElement element)
+            {
+                value = element.ValueKind switch
+                {
+                    System.Text.Json.JsonValueKind.String => element.GetString(),
+                    System.Text.Json.JsonValueKind.Number => element.TryGetInt32(out int number) ? number : element.GetDouble(),
+                    System.Text.Json.JsonValueKind.True or System.Text.Json.JsonValueKind.False => element.GetBoolean(),
+                    _ => null,
+                };
+            }
+
             if (value is null)
             {
                 stream.Write(0);

@@ -176,12 +176,13 @@ namespace Welletec.Vertical.Core.Implementations.Model
             };
 
         /// <summary>
-        /// Walks the chain of base types by BaseId; the type itself does not count as derived from
+        /// Walks the chain of base types by BaseId, starting with the type itself, which counts as derived from
         /// itself. The walk stops at a base id with no type in the model.
         /// </summary>
         public bool IsDerivedFrom(ITechObjectType type)
         {
-            var current = Model.ObjectsTypes.GetById(BaseId);
+            // The type itself counts: callers ask "is this a technology" with the base type of technologies.
+            ITechObjectType current = this;
             while (current != null)
             {
                 if (current.Id == type.Id)
