@@ -154,6 +154,7 @@ namespace Welletec.Vertical.Core.Loodsman
 
                 case ComplexValueType.Blob:
                 case ComplexValueType.Binary:
+                case ComplexValueType.Stream:
                     // Blob values skip the text update and the display-text step entirely: the
                     // bytes go to the server as file content and the method returns here.
                     await this.Object.Repository.LoodsmanClient.Pdm.UploadAttributeValueFromFileAsync(this.Object.Id, this.ObjectTypeAttribute.AttributeType.Name, false, value.ToByteArray(), cancellationToken);

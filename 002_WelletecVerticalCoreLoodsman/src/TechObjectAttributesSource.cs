@@ -280,6 +280,7 @@ internal class TechObjectAttributesSource : ITechObjectAttributesSource
       case ComplexValueType.String:
       case ComplexValueType.Long:
       case ComplexValueType.DateTime:
+      case ComplexValueType.Boolean:
         attr.DisplayValue = value ?? string.Empty;
         attr.Value = ComplexValueFactory.Create(attr.ValueType, attr.DisplayValue);
         break;
@@ -311,6 +312,7 @@ internal class TechObjectAttributesSource : ITechObjectAttributesSource
       case ComplexValueType.PdfDocument:
       case ComplexValueType.PictureAttribute:
       case ComplexValueType.Binary:
+      case ComplexValueType.Stream:
         var attributeName =  _Owner.Repository.Model.AttributesTypes.GetById(attr.AttributeTypeId)?.Name ?? string.Empty;
         // Images and documents are fetched as blobs by attribute name, and only the first blob
         // returned is used.
@@ -327,7 +329,7 @@ internal class TechObjectAttributesSource : ITechObjectAttributesSource
           // so they are decoded twice. PictureAttribute and Binary data are decoded once; arr is then unused,
           // but it still has to be valid base64.
           var arr = Convert.FromBase64String(blobValue.Data);
-          var arr2 = Convert.FromBase64String(attr.ValueType is ComplexValueType.PictureAttribute or ComplexValueType.Binary
+          var arr2 = Convert.FromBase64String(attr.ValueType is ComplexValueType.PictureAttribute or ComplexValueType.Binary or ComplexValueType.Stream
                                                 ? blobValue.Data
                                                 : System.Text.Encoding.UTF8.GetString(arr));
           attr.Value = Welletec.ComplexValues.ComplexValueFactory.CreateFromByteArray(attr.ValueType, arr2);
