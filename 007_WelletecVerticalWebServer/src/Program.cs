@@ -5,8 +5,12 @@ namespace Welletec.Vertical.Web.Server;
 /// </summary>
 public class Program
 {
-    public static void Main(string[] args) =>
+    public static void Main(string[] args)
+    {
+        // The administration actions and the reference data read ./RestoreFiles and ./DataFiles: both stand beside the program.
+        Directory.SetCurrentDirectory(AppContext.BaseDirectory);
         CreateHostBuilder(args).Build().Run();
+    }
 
     public static IHostBuilder CreateHostBuilder(string[] args)
     {
