@@ -417,7 +417,7 @@ public static class OrgStructureEndpoints
     private static void MapSecondaryView(RouteGroupBuilder group)
     {
         group.MapGet("/file", SecondaryViewFile);
-        group.MapPost("/update-c3d-session", (PlmStore store, HttpContext context, C3dSessionInputDto body) =>
+        group.MapPost("/update-c3d-session", (PlmStore store, HttpContext context, ILoggerFactory loggers, C3dSessionInputDto body) =>
         {
             string uuid = SessionId(body);
             List<string> models = body.Models ?? new List<string>();
@@ -431,20 +431,24 @@ public static class OrgStructureEndpoints
                     store.C3dSessions.Add(session);
                 }
 
+                List<string> before = session.Models;
                 session.UserName = PlmServer.UserName(context);
                 session.Models = body.WithCleaning ? models.Distinct().ToList() : session.Models.Union(models).ToList();
                 session.Updated = DateTime.Now;
+                loggers.CreateLogger("StandInServer.C3dSessions").LogInformation("C3D session {Uuid} of {User} {Change}: [{Before}] -> [{After}]",
+                    uuid, session.UserName, before.Count == 0 ? "opened" : "replaced", string.Join(", ", before), string.Join(", ", session.Models));
             }
 
             return Results.Ok();
         });
-        group.MapDelete("/delete-c3d-session", (PlmStore store, [FromBody] C3dSessionInputDto body) =>
+        group.MapDelete("/delete-c3d-session", (PlmStore store, ILoggerFactory loggers, [FromBody] C3dSessionInputDto body) =>
         {
             string uuid = SessionId(body);
             lock (store.Sync)
             {
                 C3dSessionRecord session = store.C3dSessions.FirstOrDefault(item => item.Uuid == uuid) ?? throw PlmStore.NotFound($"Сеанс просмотра {uuid} не найден");
                 store.C3dSessions.Remove(session);
+                loggers.CreateLogger("StandInServer.C3dSessions").LogInformation("C3D session {Uuid} of {User} deleted: [{Before}] -> []", uuid, session.UserName, string.Join(", ", session.Models));
             }
 
             return Results.Ok();
