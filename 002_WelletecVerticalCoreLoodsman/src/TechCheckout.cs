@@ -92,11 +92,10 @@ internal class TechCheckout : ITechCheckout
     }
 
     /// <inheritdoc />
-    public Task Rename(string name, CancellationToken cancellationToken)
+    public async Task Rename(string name, CancellationToken cancellationToken)
     {
-        // The PLM client has no call to rename a checkout; the name is the description kept here.
+        await _Repository.LoodsmanClient.CheckOut.RenameCheckOutAsync(Name, name, cancellationToken);
         Description = name;
-        return Task.CompletedTask;
     }
 
     /// <inheritdoc />
@@ -122,6 +121,6 @@ internal class TechCheckout : ITechCheckout
             DbName = string.Empty
         };
         await (apply ? _Repository.LoodsmanClient.CheckOut.CheckInAsync(body, cancellationToken) : _Repository.LoodsmanClient.CheckOut.CancelCheckOut2Async(body, cancellationToken));
-        _Repository.Checkouts.OnEnded(this);
+        _Repository.Checkouts.OnDisconnected(this);
     }
 }

@@ -3,17 +3,11 @@ using Welletec.Vertical.Loodsman;
 namespace Welletec.Vertical.Core.Loodsman;
 
 /// <summary>
-/// Checkouts of the PLM. The PLM client can create, connect to, add to, check in and cancel a checkout, but not list them, so the
-/// checkouts are known from those calls and from the checkout id that every object version carries.
+/// Checkouts of the PLM, read from it by name (the id as text); every object version carries the id of its checkout.
 /// </summary>
 internal class TechCheckoutsSource : ITechCheckoutsSource
 {
     private readonly TechDataRepository _Repository;
-
-    /// <summary>
-    /// Checkouts made through this source, by id.
-    /// </summary>
-    private readonly Dictionary<int, TechCheckout> _Created = new();
 
     /// <summary>
     /// The checkout the session was connected to through this source; null until then, and the
@@ -30,8 +24,7 @@ internal class TechCheckoutsSource : ITechCheckoutsSource
     public async Task<TechCheckout> Create(ITechObject obj, CancellationToken cancellationToken)
     {
         var name = await _Repository.LoodsmanClient.CheckOut.CheckOutAsync(obj.Type.Name, obj.Name, obj.Version, null, cancellationToken);
-        var checkout = await FromObject(obj, int.Parse(name), cancellationToken);
-        return Register(checkout);
+        return Register((await GetById(int.Parse(name), cancellationToken))!);
     }
 
     /// <inheritdoc cref="ITechCheckoutsSource.Create(CancellationToken)"/>
@@ -39,24 +32,14 @@ internal class TechCheckoutsSource : ITechCheckoutsSource
     {
         // Empty names make an empty checkout.
         var name = await _Repository.LoodsmanClient.CheckOut.CheckOutAsync(string.Empty, string.Empty, string.Empty, null, cancellationToken);
-        var checkout = new TechCheckout(new TechCheckoutDto { Id = int.Parse(name), CreationDate = DateTime.Now }, _Repository);
-        return Register(checkout);
+        return Register((await GetById(int.Parse(name), cancellationToken))!);
     }
 
     /// <inheritdoc cref="ITechCheckoutsSource.GetAll"/>
     public async Task<IReadOnlyList<TechCheckout>> GetAll(CancellationToken cancellationToken)
     {
-        // The PLM client has no call listing checkouts: the known ones are the context's checkout
-        // and those made through this source.
-        var result = new List<TechCheckout>();
-        var current = await GetById(_Repository.Context.CheckoutId, cancellationToken);
-        if (current != null)
-        {
-            result.Add(current);
-        }
-
-        result.AddRange(_Created.Values.Where(item => item.Id != _Repository.Context.CheckoutId));
-        return result;
+        var checkouts = await _Repository.LoodsmanClient.CheckOut.GetCheckOutsAsync(cancellationToken);
+        return checkouts.Select(FromInfo).ToList();
     }
 
     /// <inheritdoc cref="ITechCheckoutsSource.GetById"/>
@@ -67,23 +50,14 @@ internal class TechCheckoutsSource : ITechCheckoutsSource
             return null;
         }
 
-        if (_Created.TryGetValue(id, out var created))
+        try
         {
-            return created;
+            return FromInfo(await _Repository.LoodsmanClient.CheckOut.GetCheckOutInfoAsync(id.ToString(), string.Empty, cancellationToken));
         }
-
-        // The PLM client has no call reading a checkout by id; its object and date are read from
-        // the context's object when that object is held in it.
-        if (_Repository.Context.ObjectId > 0)
+        catch (LoodsmanClientException exception) when (exception.StatusCode == 404)
         {
-            var obj = await _Repository.Objects.GetById(_Repository.Context.ObjectId, cancellationToken);
-            if (obj != null && obj.CheckoutId == id)
-            {
-                return await FromObject(obj, id, cancellationToken);
-            }
+            return null;
         }
-
-        return new TechCheckout(new TechCheckoutDto { Id = id }, _Repository);
     }
 
     /// <inheritdoc cref="ITechCheckoutsSource.GetCurrentId"/>
@@ -109,7 +83,7 @@ internal class TechCheckoutsSource : ITechCheckoutsSource
             return null;
         }
 
-        return _Created.TryGetValue(obj.CheckoutId, out var created) ? created : await FromObject(obj, obj.CheckoutId, cancellationToken);
+        return await GetById(obj.CheckoutId, cancellationToken);
     }
 
     /// <summary>
@@ -132,33 +106,21 @@ internal class TechCheckoutsSource : ITechCheckoutsSource
     }
 
     /// <summary>
-    /// Forgets the checkout once it is ended.
+    /// The checkout as the PLM gives it; its name is its id as text.
     /// </summary>
-    internal void OnEnded(TechCheckout checkout)
+    private TechCheckout FromInfo(CheckOutInfoOutputDto info)
     {
-        _Created.Remove(checkout.Id);
-        OnDisconnected(checkout);
-    }
-
-    /// <summary>
-    /// A checkout holding the object; its date is when the object was checked out (mode 12).
-    /// </summary>
-    private async Task<TechCheckout> FromObject(ITechObject obj, int id, CancellationToken cancellationToken)
-    {
-        var info = await _Repository.LoodsmanClient.ObjectInfo.GetInfoAboutVersionAsync(string.Empty, string.Empty, string.Empty, obj.Id, 12, cancellationToken);
-        var lockInfo = info?.FirstOrDefault() as GetInfoAboutVersionMode12OutputDto;
         return new TechCheckout(new TechCheckoutDto
         {
-            Id = id,
-            Description = obj.Name,
-            CreationDate = lockInfo?.Date ?? DateTime.Now,
-            ObjectId = obj.Id
+            Id = int.Parse(info.Name),
+            Description = info.Description,
+            CreationDate = info.Date,
+            ObjectId = info.ObjectId
         }, _Repository);
     }
 
     private TechCheckout Register(TechCheckout checkout)
     {
-        _Created[checkout.Id] = checkout;
         _Repository.OnDataChanged(new TechDataChangedEventArgs(new ServerMessageDto(checkout.Id, ServerMessageType.CheckoutCreated, checkout.ToDto())));
         return checkout;
     }

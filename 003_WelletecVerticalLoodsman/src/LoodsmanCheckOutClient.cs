@@ -44,6 +44,38 @@ public class LoodsmanCheckOutClient : LoodsmanClientBase
     }
 
     /// <summary>
+    /// The checkouts the session's user is connected to.
+    /// </summary>
+    public async Task<ICollection<CheckOutInfoOutputDto>> GetCheckOutsAsync(CancellationToken cancellationToken)
+    {
+        return await HttpGetAsync<ICollection<CheckOutInfoOutputDto>>(UrlHelpers.Concat(BaseUrl, "get-check-outs"), cancellationToken);
+    }
+
+    /// <summary>
+    /// The checkout named; a checkout that does not exist gives LoodsmanClientException with status 404.
+    /// </summary>
+    public async Task<CheckOutInfoOutputDto> GetCheckOutInfoAsync(string checkOutName, string dbName, CancellationToken cancellationToken)
+    {
+        StringBuilder sb = new StringBuilder();
+        sb.Append(UrlHelpers.Concat(BaseUrl, "get-check-out-info?"));
+        sb.Append(Uri.EscapeDataString("checkOutName")).Append('=').Append(Uri.EscapeDataString(ConvertToString(checkOutName, CultureInfo.InvariantCulture) ?? "")).Append('&');
+        sb.Append(Uri.EscapeDataString("dbName")).Append('=').Append(Uri.EscapeDataString(ConvertToString(dbName, CultureInfo.InvariantCulture) ?? ""));
+        return await HttpGetAsync<CheckOutInfoOutputDto>(sb.ToString(), cancellationToken);
+    }
+
+    /// <summary>
+    /// Gives the checkout named a new description.
+    /// </summary>
+    public async Task RenameCheckOutAsync(string checkOutName, string description, CancellationToken cancellationToken)
+    {
+        StringBuilder sb = new StringBuilder();
+        sb.Append(UrlHelpers.Concat(BaseUrl, "rename-check-out?"));
+        sb.Append(Uri.EscapeDataString("checkOutName")).Append('=').Append(Uri.EscapeDataString(ConvertToString(checkOutName, CultureInfo.InvariantCulture) ?? "")).Append('&');
+        sb.Append(Uri.EscapeDataString("description")).Append('=').Append(Uri.EscapeDataString(ConvertToString(description, CultureInfo.InvariantCulture) ?? ""));
+        await HttpPostAsync(sb.ToString(), string.Empty, cancellationToken);
+    }
+
+    /// <summary>
     /// Checks the object out into the checkout named.
     /// </summary>
     public async Task AddToCheckOutAsync(string checkOutName, string typeName, string product, string version, CancellationToken cancellationToken)

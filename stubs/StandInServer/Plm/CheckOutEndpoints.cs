@@ -1,4 +1,5 @@
-// Stand-in for the PLM server's web API: the CheckOut area (creating, connecting to, adding to, checking in and cancelling checkouts).
+// Stand-in for the PLM server's web API: the CheckOut area (creating, listing, reading, renaming, connecting to, adding to,
+// checking in and cancelling checkouts).
 using Microsoft.AspNetCore.Mvc;
 using Welletec.Vertical.Loodsman;
 
@@ -57,6 +58,34 @@ public static class CheckOutEndpoints
             }
         });
 
+        // The checkouts the caller is connected to.
+        api.MapGet("/get-check-outs", (PlmStore store, HttpContext context) =>
+        {
+            lock (store.Sync)
+            {
+                string user = PlmServer.UserName(context);
+                return Results.Ok(store.Checkouts.Where(item => item.Users.Contains(user, StringComparer.OrdinalIgnoreCase)).Select(Info).ToList());
+            }
+        });
+
+        // The checkout named; 404 when there is none.
+        api.MapGet("/get-check-out-info", (PlmStore store, string checkOutName, string dbName) =>
+        {
+            lock (store.Sync)
+            {
+                return Results.Ok(Info(store.CheckoutByName(checkOutName, dbName)));
+            }
+        });
+
+        api.MapPost("/rename-check-out", (PlmStore store, string checkOutName, string description) =>
+        {
+            lock (store.Sync)
+            {
+                store.CheckoutByName(checkOutName, string.Empty).Description = description;
+                return Results.Ok();
+            }
+        });
+
         // Checks the object out into the checkout named.
         api.MapPost("/add-to-check-out", (PlmStore store, string checkOutName, string typeName, string product, string version) =>
         {
@@ -85,6 +114,17 @@ public static class CheckOutEndpoints
         // Cancels the checkout: it is removed, its objects are unlocked and the values they got in it dropped.
         api.MapPost("/cancel-check-out-2", (PlmStore store, [FromBody] CheckOutInDbInputDto body) => End(store, body, false));
     }
+
+    /// <summary>
+    /// The checkout as the client reads it; its object is the first version taken into it.
+    /// </summary>
+    private static CheckOutInfoOutputDto Info(CheckoutRecord checkout) => new()
+    {
+        Name = checkout.Name,
+        Description = checkout.Description ?? string.Empty,
+        Date = checkout.Created,
+        ObjectId = checkout.VersionIds.FirstOrDefault()
+    };
 
     private static IResult End(PlmStore store, CheckOutInDbInputDto body, bool apply)
     {

@@ -40,6 +40,10 @@ public class CheckoutsTests(ModelServer fixture)
             .GetProperty("value").GetString();
     }
 
+    private static async Task<Dictionary<int, string>> All(HttpClient user) =>
+        JsonDocument.Parse((await Post(user, "/api/checkouts/get-all", new { })).Text).RootElement.EnumerateArray()
+            .ToDictionary(item => item.GetProperty("id").GetInt32(), item => item.GetProperty("description").GetString());
+
     private static async Task<string> CheckoutOf(HttpClient user, int id) => (await Post(user, $"/api/objects/{id}/get-checkout", new { })).Text;
 
     [Fact]
@@ -56,8 +60,6 @@ public class CheckoutsTests(ModelServer fixture)
         Assert.Equal(204, (await Post(user, $"/api/checkouts/{checkout}/connect", new { })).Status);
         Assert.Equal(204, (await Post(user, $"/api/checkouts/{checkout}/add-object", new { id = part }, checkout)).Status);
         Assert.Equal(checkout.ToString(), await CheckoutOf(user, part));
-        var (_, all) = await Post(user, "/api/checkouts/get-all", new { }, checkout);
-        Assert.Equal(checkout, Assert.Single(JsonDocument.Parse(all).RootElement.EnumerateArray()).GetProperty("id").GetInt32());
 
         Assert.Equal(204, await SetTitle(user, assembly, "Узел 2", checkout));
         Assert.Equal(204, await SetTitle(user, part, "Вал 2", checkout));
@@ -77,6 +79,8 @@ public class CheckoutsTests(ModelServer fixture)
         var plm = await PlmData.Create(fixture, "J10");
         int part = await plm.Object("Деталь", "PART", "Вал"), technology = await plm.Object("Технология", "TP");
         int first = await Create(user, part, "first"), second = await Create(user, technology, "second");
+        Dictionary<int, string> all = await All(user);
+        Assert.Equal(["first, 1 (Деталь)", "second, 1 (Технология)"], [all[first], all[second]]);
         Assert.Equal(204, await SetTitle(user, part, "Вал 2", first));
 
         Assert.Equal(422, (await Post(user, "/api/checkouts/create", new { objectId = part, description = "again" })).Status);
@@ -90,5 +94,17 @@ public class CheckoutsTests(ModelServer fixture)
         Assert.Equal("", await CheckoutOf(user, part));
         Assert.Equal(204, (await Post(user, $"/api/checkouts/{second}/add-object", new { id = part }, second)).Status);
         Assert.Equal(204, (await Post(user, $"/api/checkouts/{second}/cancel", new { }, second)).Status);
+        all = await All(user);
+        Assert.False(all.ContainsKey(first) || all.ContainsKey(second));
+    }
+
+    [Fact]
+    public async Task AnUnknownCheckoutIsRefusedWith404()
+    {
+        HttpClient user = await fixture.Server.ClientFor("ivanov");
+        foreach (string action in new[] { "checkin", "cancel", "connect" })
+        {
+            Assert.Equal(404, (await Post(user, $"/api/checkouts/999999/{action}", new { })).Status);
+        }
     }
 }
