@@ -701,8 +701,8 @@ namespace Welletec.Vertical.Web.Server
                 var changeVariants = await _Repository.ObjectsConfigurations.GetChangeVariants(prototypeLink.Object2, cancellationToken);
                 prototypeObjectChangeVariants = changeVariants.ToList();
                 var states = await _Repository.TemplateManager.GetObjectTemplatedStatesByVariants(prototypeLink, variativeTechnologies.Select(item => item.Id).ToList(), cancellationToken);
-                // ToDictionary throws if two states share an ObjectId.
-                objectStatesDict = states.ToDictionary(item => item.ObjectId);
+                // Only the changed objects are targets, each its own variant's; the objects the variants share are left out of the map.
+                objectStatesDict = states.Where(item => item.TemplatedState == TechObjectTemplatedStates.ObjectInChanged).ToDictionary(item => item.ObjectId);
                 var modelObjects = await _Repository.Objects.GetByIds(states.Where(item => item.TemplatedState == TechObjectTemplatedStates.ObjectInChanged)
                     .Select(item => item.ObjectId).ToList(), cancellationToken);
                 variativeObjects = modelObjects.ToList();

@@ -11,13 +11,14 @@ public static class ObjectInfoEndpoints
 {
     public static void Map(RouteGroupBuilder api)
     {
-        // Properties of versions; ids not in the store are left out (callers skip what does not come back).
+        // Properties of versions, each once however often it is asked for; ids not in the store are left out (callers skip what
+        // does not come back).
         api.MapGet("/get-prop-objects", (PlmStore store, HttpContext context, string ids = null, int mode = 0) =>
         {
             lock (store.Sync)
             {
                 string user = PlmServer.UserName(context);
-                return ParseIds(ids, "ids").Select(id => store.Versions.FirstOrDefault(item => item.Id == id)).Where(item => item != null)
+                return ParseIds(ids, "ids").Distinct().Select(id => store.Versions.FirstOrDefault(item => item.Id == id)).Where(item => item != null)
                     .Select(version => new GetPropObjects2OutputDto
                     {
                         IdVersion = version.Id,

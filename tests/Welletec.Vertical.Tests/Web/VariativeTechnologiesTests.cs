@@ -20,18 +20,20 @@ public class VariativeTechnologiesTests(ModelServer fixture)
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
         var plm = await PlmData.Create(fixture, "J12");
-        int part = await plm.Object("Деталь", "PART"), prototype = await plm.Object("Технология", "PROTO");
-        int first = await plm.Object("Операция", "005"), second = await plm.Object("Операция", "010");
+        int part = await plm.Object("Деталь", "PART"), part2 = await plm.Object("Деталь", "PART2"), part3 = await plm.Object("Деталь", "PART3");
+        int prototype = await plm.Object("Технология", "PROTO"), first = await plm.Object("Операция", "005"), second = await plm.Object("Операция", "010");
         int firstLink = await plm.Link(prototype, first, "Операции технологии"), secondLink = await plm.Link(prototype, second, "Операции технологии");
 
-        JsonElement created = await Read(user, $"prototypes/{prototype}/variants/create", new[] { new { dseId = part } });
-        int variant = created[0].GetProperty("object").GetProperty("id").GetInt32();
+        JsonElement created = await Read(user, $"prototypes/{prototype}/variants/create", new[] { new { dseId = part }, new { dseId = part2 }, new { dseId = part3 } });
+        int[] variants = created.EnumerateArray().Select(item => item.GetProperty("object").GetProperty("id").GetInt32()).ToArray();
+        int variant = variants[0];
         Dictionary<int, int> links = (await Read(user, $"/api/objects/{variant}/children/get-all", new { })).EnumerateArray()
             .ToDictionary(item => item.GetProperty("sourceObject").GetProperty("id").GetInt32(), item => item.GetProperty("link").GetProperty("id").GetInt32());
         Assert.Equal(Original, await State(user, prototype, firstLink, variant));
 
         JsonElement change = (await Read(user, $"variants/{variant}/change-object", new { id = links[first] }))[0];
-        Assert.Equal(Changed, await State(user, prototype, firstLink, variant));
+        Assert.Equal(new[] { Changed, Original, Original }, await States(user, prototype, firstLink, variants));
+        Assert.Equal(new[] { Original, Original, Original }, await States(user, prototype, secondLink, variants));
         Assert.Equal(change.GetProperty("objectId").GetInt32(), (await Read(user, $"prototypes/{prototype}/get-changed-objects", new { id = firstLink }))[0].GetProperty("sourceObject").GetProperty("id").GetInt32());
         await Read(user, $"variants/{variant}/exclude-object", new { id = links[second] });
         Assert.Equal(Excluded, await State(user, prototype, secondLink, variant));
@@ -39,6 +41,11 @@ public class VariativeTechnologiesTests(ModelServer fixture)
         int checkout = (await Read(user, "/api/checkouts/create", new { objectId = variant, description = "J12" })).GetProperty("id").GetInt32();
         await Read(user, $"variants/{variant}/restore-object", new { linkId = secondLink, isRestoreSingleObject = true }, checkout);
         Assert.Equal(Original, await State(user, prototype, secondLink, variant));
+
+        // With a link, the group goes to the variants' changed objects only, not to the objects they share.
+        await plm.Client.ObjectConfiguration.NewChangeGroup2Async(new NewChangeGroup2InputDto { VersionId = first, GroupType = 1, ChangeGroupName = "Переход" }, default);
+        await Read(user, $"prototypes/{prototype}/update-groups-changing-variants", new { requestType = 0, groupName = "Переход", linkId = firstLink }, checkout);
+        Assert.Equal("Переход", Assert.Single(await Groups(plm, change.GetProperty("objectId").GetInt32())).Item1);
 
         JsonElement version = await Read(user, $"{prototype}/create-version", new { objectId = prototype, rootVersionCreationType = 1, defaultVersionSegmentIndex = 1 });
         Assert.Equal("2", version.GetProperty("prototype").GetProperty("version").GetString());
@@ -50,8 +57,7 @@ public class VariativeTechnologiesTests(ModelServer fixture)
         await Read(user, groups, new { requestType = 0, groupName = "Исполнение" }, checkout);
         await Read(user, groups, new { requestType = 1, groupName = "Исполнение", variantName = "01" }, checkout);
         await Read(user, groups, new { requestType = 3, groupName = "Исполнение", variantName = "01", newVariantName = "02" }, checkout);
-        var variantGroups = (await plm.Client.ObjectInfo.GetInfoAboutVersionAsync("", "", "", variant, 20, default)).Cast<GetInfoAboutVersionMode20OutputDto>();
-        Assert.Equal(("Исполнение", "02"), variantGroups.Select(item => (item.GroupChangeName, item.VariantName)).Single());
+        Assert.Equal(("Исполнение", "02"), Assert.Single(await Groups(plm, variant)));
     }
 
     [Fact]
@@ -75,8 +81,15 @@ public class VariativeTechnologiesTests(ModelServer fixture)
         Assert.Equal(HttpStatusCode.InternalServerError, (await Post(user, $"prototypes/{prototype}/update-groups-changing-variants", new { requestType = 1, groupName = "Исполнение", variantName = "" })).StatusCode);
     }
 
-    private static async Task<int> State(HttpClient user, int prototype, int linkId, int variant) =>
-        (await Read(user, $"prototypes/{prototype}/get-object-states-by-variants", new { linkId, variantsIds = new[] { variant } }))[0].GetProperty("templatedState").GetInt32();
+    private static async Task<int> State(HttpClient user, int prototype, int linkId, int variant) => (await States(user, prototype, linkId, variant))[0];
+
+    private static async Task<int[]> States(HttpClient user, int prototype, int linkId, params int[] variantsIds) =>
+        (await Read(user, $"prototypes/{prototype}/get-object-states-by-variants", new { linkId, variantsIds })).EnumerateArray()
+            .Select(item => item.GetProperty("templatedState").GetInt32()).ToArray();
+
+    private static async Task<IEnumerable<(string, string)>> Groups(PlmData plm, int objectId) =>
+        (await plm.Client.ObjectInfo.GetInfoAboutVersionAsync("", "", "", objectId, 20, default)).Cast<GetInfoAboutVersionMode20OutputDto>()
+            .Select(item => (item.GroupChangeName, item.VariantName));
 
     private static Task<HttpResponseMessage> Post(HttpClient user, string path, object body, int checkoutId = 0)
     {
