@@ -17,8 +17,6 @@ public class ActionsManager
 
     public ActionsManager()
     {
-        // RestoreGlobalSettingsAction and RestoreReportBuilderConfigurationAction share one id;
-        // lookups by id find the first of them.
         _Actions =
         [
             new ImportModelAction(),

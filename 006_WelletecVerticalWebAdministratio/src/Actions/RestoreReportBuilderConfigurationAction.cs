@@ -30,7 +30,7 @@ namespace Welletec.Vertical.Web.Administration.Actions
         /// </summary>
         public RestoreReportBuilderConfigurationAction()
         {
-            Id = System.Guid.Parse("B3C2D1E0-4F56-7A89-BC01-2D3E4F506172");
+            Id = System.Guid.Parse("9BE5E8A1-600A-4B01-B048-2667AD17B854");
             Name = Resources.RestoreReportBuilderConfigurationAction;
             _FilePath = "./RestoreFiles";
         }

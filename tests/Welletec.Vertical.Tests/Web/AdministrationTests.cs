@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Welletec;
 using Welletec.Vertical.Core;
 using Xunit;
 
@@ -44,6 +45,19 @@ public class AdministrationTests(ModelServer fixture)
         List<string> warnings = await (await admin.PostAsJsonAsync("/api/administration/pre-check-action", new { actionId = ModelServer.RestoreModelId })).Content.ReadFromJsonAsync<List<string>>();
 
         Assert.Single(warnings);
+    }
+
+    [Fact]
+    public async Task ReportBuilderConfigurationIsRestoredByItsOwnId()
+    {
+        HttpClient admin = await fixture.Server.ClientFor("admin");
+
+        Assert.Equal(TechProcessState.Succeed, await ModelServer.RunAction(admin, Guid.Parse("9BE5E8A1-600A-4B01-B048-2667AD17B854")));
+
+        using var common = new HttpClient { BaseAddress = new Uri(fixture.StandIn.Address) };
+        common.DefaultRequestHeaders.Authorization = new("Bearer", await fixture.StandIn.SignIn("admin"));
+        JsonElement parameters = await common.GetFromJsonAsync<JsonElement>($"/api/common/profiles/{VerticalEnvironment.ApplicationId}/parameter?path=Vertical&path=Documentation&name=Parameters");
+        Assert.Equal(2, JsonDocument.Parse(parameters.GetProperty("value").GetString()).RootElement.GetProperty("reportSavingFileFormat").GetInt32());
     }
 
     [Theory]
