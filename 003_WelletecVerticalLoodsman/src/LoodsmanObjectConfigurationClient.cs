@@ -110,8 +110,7 @@ namespace Welletec.Vertical.Loodsman
         public async Task<ICollection<Welletec.Vertical.Loodsman.DataModels.GetObjectsForChangeGroupOutputDto>> GetObjectsForChangeGroupAsync(int changeGroupId, CancellationToken cancellationToken)
         {
             var url_ = new System.Text.StringBuilder();
-            url_.Append(UrlHelpers.Concat(BaseUrl, "get-objects-for-change-group?"));
-            url_.Append(Uri.EscapeDataString("changeGroupId") + "=").Append(Uri.EscapeDataString(ConvertToString(changeGroupId, System.Globalization.CultureInfo.InvariantCulture)));
+            url_.Append(UrlHelpers.Concat(BaseUrl, "get-objects-for-change-group"));
             return await HttpGetAsync<ICollection<Welletec.Vertical.Loodsman.DataModels.GetObjectsForChangeGroupOutputDto>>(url_.ToString(), cancellationToken);
         }
 
@@ -132,7 +131,7 @@ namespace Welletec.Vertical.Loodsman
 
         public async Task DropChangeGroupForObjAsync(Welletec.Vertical.Loodsman.DataModels.DropChangeGroupForObjInputDto body, CancellationToken cancellationToken)
         {
-            await HttpDeleteAsync(UrlHelpers.Concat(BaseUrl, "drop-change-group-for-obj"), body, cancellationToken);
+            await HttpDeleteAsync(UrlHelpers.Concat(BaseUrl, "del-config-variant"), body, cancellationToken);
         }
 
         public Task<ICollection<Welletec.Vertical.Loodsman.GetVariantsForLinkOutputDto>> GetVariantsForLinkAsync(int linkId)

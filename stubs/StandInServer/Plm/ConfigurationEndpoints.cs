@@ -1,6 +1,6 @@
 // Stand-in for the PLM server's web API: the Effectivity and ObjectConfiguration areas (groups made inside), answered
 // from the in-memory store: effectivity types, rules and effectivities, the structure filtered by a rule, change groups
-// and variants, object configurations and the users' current configurations.
+// and variants, and whether each user works in his current configuration.
 using System.Globalization;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc;
@@ -29,16 +29,6 @@ public static class ConfigurationEndpoints
             lock (store.Sync)
             {
                 return store.EffTypes.Select(item => new GetEffsOutputDto { Id = item.Id, Name = item.Name ?? string.Empty, CanRefEndProduct = item.CanRefEndProduct }).ToList();
-            }
-        });
-        group.MapGet("/get-eff-type-attributes", (PlmStore store, int? effTypeId) =>
-        {
-            lock (store.Sync)
-            {
-                IEnumerable<EffTypeRecord> types = effTypeId == null ? store.EffTypes : new[] { EffTypeById(store, effTypeId.Value) };
-                return types.SelectMany(type => EffTypeAttributes(store, type)
-                        .Select(attribute => new GetEffTypeAttributesOutputDto { EffTypeId = type.Id, AttrId = attribute.Id, AttrName = attribute.Name }))
-                    .ToList();
             }
         });
         group.MapGet("/get-eff-rules", (PlmStore store) =>
@@ -90,67 +80,6 @@ public static class ConfigurationEndpoints
                 }).ToList();
             }
         });
-        group.MapGet("/get-version-eff", (PlmStore store, int versionId) =>
-        {
-            lock (store.Sync)
-            {
-                store.VersionById(versionId);
-                return VersionEffectivities(store, versionId).Select(item => new GetVersionEffOutputDto
-                {
-                    EffId = item.Id,
-                    EffTypeId = item.EffTypeId,
-                    EffTypeName = store.EffTypes.FirstOrDefault(type => type.Id == item.EffTypeId)?.Name ?? string.Empty,
-                    FinalProductId = item.FinalProductId
-                }).ToList();
-            }
-        });
-        group.MapGet("/get-version-eff-attr-values", (PlmStore store, int versionId) =>
-        {
-            lock (store.Sync)
-            {
-                store.VersionById(versionId);
-                return VersionEffectivities(store, versionId).SelectMany(eff => EffectivityValues(store, eff).Select(item => new GetVersionEffAttrValuesOutputDto
-                {
-                    EffId = eff.Id,
-                    EffTypeId = eff.EffTypeId,
-                    EffTypeName = item.Type.Name ?? string.Empty,
-                    AttrId = item.Attribute.Id,
-                    AttrName = item.Attribute.Name,
-                    AttrType = item.Attribute.Type,
-                    AttrValue = item.Value
-                })).ToList();
-            }
-        });
-        group.MapPost("/add-version-eff", (PlmStore store, AddVersionEffInputDto body) =>
-        {
-            lock (store.Sync)
-            {
-                store.VersionById(body.VersionId);
-                EffTypeRecord type = EffTypeById(store, body.EffTypeId);
-                if (body.FinalProductId != 0)
-                {
-                    if (!type.CanRefEndProduct)
-                    {
-                        throw PlmStore.BadRequest($"Применяемость '{type.Name}' не может ссылаться на конечное изделие");
-                    }
-
-                    store.VersionById(body.FinalProductId);
-                }
-
-                var eff = new EffectivityRecord { Id = store.NextConfigurationId(), EffTypeId = type.Id, VersionId = body.VersionId, FinalProductId = body.FinalProductId };
-                store.Effectivities.Add(eff);
-                return eff.Id;
-            }
-        });
-        group.MapPost("/set-version-eff-attr-value", (PlmStore store, SetVersionEffAttrValueInputDto body) =>
-        {
-            lock (store.Sync)
-            {
-                SetEffectivityValue(store, body.EffId, body.AttrId, body.AttrValue, link: false);
-            }
-
-            return Results.Ok();
-        });
         group.MapGet("/get-link-version-effectivities", (PlmStore store, int linkId, int versionId) =>
         {
             lock (store.Sync)
@@ -196,7 +125,7 @@ public static class ConfigurationEndpoints
         {
             lock (store.Sync)
             {
-                SetEffectivityValue(store, body.EffId, body.AttrId, body.AttrValue, link: true);
+                SetEffectivityValue(store, body.EffId, body.AttrId, body.AttrValue);
             }
 
             return Results.Ok();
@@ -211,9 +140,6 @@ public static class ConfigurationEndpoints
 
     private static List<AttributeRecord> EffTypeAttributes(PlmStore store, EffTypeRecord type) =>
         type.Attributes.Select(name => store.Attributes.FirstOrDefault(item => item.Name == name)).Where(item => item != null).ToList();
-
-    private static IEnumerable<EffectivityRecord> VersionEffectivities(PlmStore store, int versionId) =>
-        store.Effectivities.Where(item => item.LinkId == 0 && item.VersionId == versionId);
 
     /// <summary>
     /// The effectivities of the link; versionId other than 0 keeps those for that end product and those for any.
@@ -243,9 +169,9 @@ public static class ConfigurationEndpoints
         return EffTypeAttributes(store, type).Select(attribute => (type, attribute, eff.Values.TryGetValue(attribute.Name, out string value) ? value : null)).ToList();
     }
 
-    private static void SetEffectivityValue(PlmStore store, int effId, int attrId, string value, bool link)
+    private static void SetEffectivityValue(PlmStore store, int effId, int attrId, string value)
     {
-        EffectivityRecord eff = store.Effectivities.FirstOrDefault(item => item.Id == effId && (item.LinkId != 0) == link)
+        EffectivityRecord eff = store.Effectivities.FirstOrDefault(item => item.Id == effId)
             ?? throw PlmStore.NotFound($"Применяемость {effId} не найдена");
         AttributeRecord attribute = store.Attributes.FirstOrDefault(item => item.Id == attrId) ?? throw PlmStore.NotFound($"Атрибут {attrId} не найден");
         EffTypeRecord type = EffTypeById(store, eff.EffTypeId);
@@ -536,7 +462,6 @@ public static class ConfigurationEndpoints
             List<VersionRecord> candidates = allVersions
                 ? _store.Versions.Where(item => item.MainId == linked.MainId).OrderBy(item => item.Id).ToList()
                 : new List<VersionRecord> { linked };
-            candidates = candidates.Where(item => EffectivitiesHold(_store.Effectivities.Where(eff => eff.LinkId == 0 && eff.VersionId == item.Id && ForProduct(eff.FinalProductId)).ToList())).ToList();
 
             List<EffRuleComponentRecord> components = _rule.Components.OrderBy(item => item.Position).ToList();
             if (components.Count == 0)
@@ -619,12 +544,6 @@ public static class ConfigurationEndpoints
 
                     string actual = version.Attributes.FirstOrDefault(item => string.Equals(item.Key, condition.ParamName, StringComparison.OrdinalIgnoreCase)).Value?.Value;
                     return condition.IsNoValue && string.IsNullOrEmpty(value) ? string.IsNullOrEmpty(actual) : !string.IsNullOrEmpty(actual) && InSpec(actual, value);
-                case 3:
-                    var specs = _store.Effectivities.Where(eff => eff.LinkId == 0 && eff.VersionId == version.Id && ForProduct(eff.FinalProductId))
-                        .SelectMany(eff => eff.Values)
-                        .Where(item => !string.IsNullOrEmpty(item.Value) && (string.IsNullOrEmpty(condition.ParamName) || string.Equals(item.Key, condition.ParamName, StringComparison.OrdinalIgnoreCase)))
-                        .Select(item => item.Value).ToList();
-                    return specs.Count == 0 || (!string.IsNullOrEmpty(value) && specs.Any(spec => InSpec(value, spec)));
                 default:
                     return true;
             }
@@ -726,99 +645,6 @@ public static class ConfigurationEndpoints
 
             return Results.Ok();
         });
-        group.MapGet("/get-current-config", (PlmStore store, HttpContext context) =>
-        {
-            lock (store.Sync)
-            {
-                return CurrentVariants(store, PlmServer.UserName(context))
-                    .Select(item => new GetCurrentConfigOutputDto { ChangeGroupId = item.GroupId, ChangeVariantId = item.Id, ChangeVariantName = item.Name ?? string.Empty }).ToList();
-            }
-        });
-        group.MapGet("/get-current-config-objects", (PlmStore store, HttpContext context) =>
-        {
-            lock (store.Sync)
-            {
-                return CurrentVariants(store, PlmServer.UserName(context))
-                    .Select(item => store.ChangeGroups.FirstOrDefault(changeGroup => changeGroup.Id == item.GroupId)?.VersionId ?? 0)
-                    .Where(id => id != 0).Distinct()
-                    .Select(id => new GetCurrentConfigObjectsOutputDto { VersionId = id }).ToList();
-            }
-        });
-        group.MapPost("/set-current-config", (PlmStore store, HttpContext context, SetCurrentConfigInputDto body) =>
-        {
-            lock (store.Sync)
-            {
-                List<ChangeVariantRecord> variants = (body.ChangeVariantIds ?? new List<int>()).Distinct().Select(store.ChangeVariantById).ToList();
-                ChangeVariantRecord twice = variants.GroupBy(item => item.GroupId).Where(item => item.Count() > 1).Select(item => item.First()).FirstOrDefault();
-                if (twice != null)
-                {
-                    throw PlmStore.BadRequest($"В текущей конфигурации может быть только один вариант группы изменений {twice.GroupId}");
-                }
-
-                store.CurrentConfigOf(PlmServer.UserName(context)).VariantIds = variants.Select(item => item.Id).ToList();
-            }
-
-            return Results.Ok();
-        });
-        group.MapPost("/clear-current-config", (PlmStore store, HttpContext context) =>
-        {
-            lock (store.Sync)
-            {
-                store.CurrentConfigOf(PlmServer.UserName(context)).VariantIds.Clear();
-            }
-
-            return Results.Ok();
-        });
-        group.MapDelete("/del-config-variant", (PlmStore store, HttpContext context, [FromBody] DelConfigVariantInputDto body) =>
-        {
-            lock (store.Sync)
-            {
-                store.ChangeVariantById(body.ChangeVariantId);
-                if (!store.CurrentConfigOf(PlmServer.UserName(context)).VariantIds.Remove(body.ChangeVariantId))
-                {
-                    throw PlmStore.NotFound($"Вариант изменений {body.ChangeVariantId} не входит в текущую конфигурацию");
-                }
-            }
-
-            return Results.Ok();
-        });
-        group.MapGet("/get-objects-for-change-group", (PlmStore store, int changeGroupId) =>
-        {
-            lock (store.Sync)
-            {
-                store.ChangeGroupById(changeGroupId);
-                return store.ChangeGroupObjects.Where(item => item.ChangeGroupId == changeGroupId)
-                    .Select(item => new GetObjectsForChangeGroupOutputDto { VersionId = item.VersionId }).ToList();
-            }
-        });
-        group.MapPost("/set-change-group-for-obj", (PlmStore store, SetChangeGroupForObjInputDto body) =>
-        {
-            lock (store.Sync)
-            {
-                store.ChangeGroupById(body.ChangeGroupId);
-                store.VersionById(body.VersionId);
-                if (!store.ChangeGroupObjects.Any(item => item.ChangeGroupId == body.ChangeGroupId && item.VersionId == body.VersionId))
-                {
-                    store.ChangeGroupObjects.Add(new ChangeGroupObjectRecord { ChangeGroupId = body.ChangeGroupId, VersionId = body.VersionId });
-                }
-            }
-
-            return Results.Ok();
-        });
-        group.MapDelete("/drop-change-group-for-obj", (PlmStore store, [FromBody] DropChangeGroupForObjInputDto body) =>
-        {
-            lock (store.Sync)
-            {
-                store.ChangeGroupById(body.ChangeGroupId);
-                store.VersionById(body.VersionId);
-                if (store.ChangeGroupObjects.RemoveAll(item => item.ChangeGroupId == body.ChangeGroupId && item.VersionId == body.VersionId) == 0)
-                {
-                    throw PlmStore.NotFound($"Объект {body.VersionId} не входит в группу изменений {body.ChangeGroupId}");
-                }
-            }
-
-            return Results.Ok();
-        });
         group.MapGet("/get-variants-for-link", (PlmStore store, int linkId) =>
         {
             // The link itself may be gone already: its memberships are still answered.
@@ -835,81 +661,6 @@ public static class ConfigurationEndpoints
                         VariantName = item.Variant.Name,
                         VersionId = item.Group.VersionId
                     }).ToList();
-            }
-        });
-        group.MapGet("/get-objects-for-variants", (PlmStore store, string variantsIds) =>
-        {
-            lock (store.Sync)
-            {
-                // One entry a variant: the child versions of its member links.
-                return (variantsIds ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
-                    .Select(text => int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int id) ? id : throw PlmStore.BadRequest($"Неверный идентификатор варианта '{text}'"))
-                    .Distinct().Select(store.ChangeVariantById)
-                    .Select(variant => new GetObjectsForVariantsOutputDto
-                    {
-                        VariantIds = new List<int> { variant.Id },
-                        VersionIds = store.VariantMembers.Where(item => item.VariantId == variant.Id)
-                            .Select(item => store.Links.FirstOrDefault(link => link.Id == item.LinkId)).Where(link => link != null)
-                            .Select(link => link.ChildId).Distinct().ToList()
-                    }).ToList();
-            }
-        });
-        group.MapGet("/get-object-config-list", (PlmStore store, int versionId) =>
-        {
-            lock (store.Sync)
-            {
-                store.VersionById(versionId);
-                return store.ObjectConfigs.Where(item => item.VersionId == versionId)
-                    .Select(item => new GetObjectConfigListOutputDto { ConfigId = item.Id, Name = item.Name ?? string.Empty }).ToList();
-            }
-        });
-        group.MapPost("/create-object-config", (PlmStore store, HttpContext context, CreateObjectConfigInputDto body) =>
-        {
-            lock (store.Sync)
-            {
-                VersionRecord version = store.VersionById(body.VersionId);
-                if (string.IsNullOrWhiteSpace(body.Name))
-                {
-                    throw PlmStore.BadRequest("Не задано имя конфигурации");
-                }
-
-                if (store.ObjectConfigs.Any(item => item.VersionId == version.Id && item.Name == body.Name))
-                {
-                    throw PlmStore.BadRequest($"У объекта {version.Id} уже есть конфигурация '{body.Name}'");
-                }
-
-                // The configuration takes, for each change group of the object's structure, the variant in effect.
-                string user = PlmServer.UserName(context);
-                HashSet<int> structure = StructureIds(store, version.Id);
-                var config = new ObjectConfigRecord { Id = store.NextConfigurationId(), VersionId = version.Id, Name = body.Name };
-                foreach (ChangeGroupRecord changeGroup in store.ChangeGroups.Where(item => structure.Contains(item.VersionId)))
-                {
-                    ChangeVariantRecord variant = store.ActiveVariantOf(changeGroup, user);
-                    if (variant != null)
-                    {
-                        config.Entries.Add(new ObjectConfigEntry { ChangeGroupId = changeGroup.Id, ChangeVariantId = variant.Id });
-                    }
-                }
-
-                store.ObjectConfigs.Add(config);
-                return config.Id;
-            }
-        });
-        group.MapDelete("/drop-object-config", (PlmStore store, [FromBody] DropObjectConfigInputDto body) =>
-        {
-            lock (store.Sync)
-            {
-                store.ObjectConfigs.Remove(ObjectConfigById(store, body.ConfigId));
-            }
-
-            return Results.Ok();
-        });
-        group.MapGet("/get-object-config", (PlmStore store, int configId) =>
-        {
-            lock (store.Sync)
-            {
-                return ObjectConfigById(store, configId).Entries
-                    .Select(item => new GetObjectConfigOutputDto { ChangeGroupId = item.ChangeGroupId, ChangeVariantId = item.ChangeVariantId }).ToList();
             }
         });
         group.MapPost("/new-change-group-2", (PlmStore store, NewChangeGroup2InputDto body) =>
@@ -1022,12 +773,6 @@ public static class ConfigurationEndpoints
         });
     }
 
-    private static IEnumerable<ChangeVariantRecord> CurrentVariants(PlmStore store, string user) =>
-        store.CurrentConfigOf(user).VariantIds.Select(id => store.ChangeVariants.FirstOrDefault(item => item.Id == id)).Where(item => item != null).ToList();
-
-    private static ObjectConfigRecord ObjectConfigById(PlmStore store, int id) =>
-        store.ObjectConfigs.FirstOrDefault(item => item.Id == id) ?? throw PlmStore.NotFound($"Конфигурация {id} не найдена");
-
     private static void CheckGroupType(int groupType)
     {
         if (groupType is < 0 or > 2)
@@ -1050,26 +795,6 @@ public static class ConfigurationEndpoints
         }
 
         variant.IsBasic = isBasic;
-    }
-
-    /// <summary>
-    /// The version and every version below it through links.
-    /// </summary>
-    private static HashSet<int> StructureIds(PlmStore store, int rootId)
-    {
-        var seen = new HashSet<int>();
-        var pending = new Stack<int>();
-        pending.Push(rootId);
-        while (pending.Count > 0)
-        {
-            int id = pending.Pop();
-            if (seen.Add(id))
-            {
-                store.Links.Where(item => item.ParentId == id).ToList().ForEach(item => pending.Push(item.ChildId));
-            }
-        }
-
-        return seen;
     }
 
     #endregion

@@ -1,5 +1,4 @@
-// Stand-in for the PLM server's web API: the areas Metadata, MetaDataCustom, ConfMetadata, ExternalObjects, Measure and
-// Internal (groups made inside), answered from the store's metadata and data.
+// Stand-in for the PLM server's web API: the areas Metadata, MetaDataCustom, ConfMetadata and Internal (groups made inside), answered from the store's metadata and data.
 using System.Globalization;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Mvc;
@@ -13,7 +12,6 @@ public static class MetadataEndpoints
     public static void Map(RouteGroupBuilder api)
     {
         RouteGroupBuilder metadata = api.MapGroup("/Metadata");
-        metadata.MapGet("/get-link-list", (PlmStore store) => Read(store, () => store.LinkTypes.OrderBy(item => item.Id).Select(LinkTypeDto).ToList()));
         metadata.MapGet("/get-link-list-ex", (PlmStore store) => Read(store, () => store.LinkTypes.OrderBy(item => item.Id)
             .Select(item => new GetLinkListExOutputDto { Id = item.Id, Name = item.Name, InverseName = item.InverseName ?? string.Empty, Direction = item.IsVertical ? 1 : 0 })
             .ToList()));
@@ -30,22 +28,10 @@ public static class MetadataEndpoints
         custom.MapGet("/types/{typeId:int}", (PlmStore store, int typeId) => Read(store, () => TypeDto(store.TypeById(typeId))));
         custom.MapGet("/types/{typeId:int}/attributes", (PlmStore store, int typeId) => Read(store, () => TypeAttributes(store, store.TypeById(typeId))));
         custom.MapGet("/types/{typeId:int}/links", (PlmStore store, int typeId) => Read(store, () => TypeLinkTypes(store, store.TypeById(typeId))));
-        custom.MapGet("/links/{linkId:int}", (PlmStore store, int linkId) => Read(store, () =>
-            LinkTypeDto(store.LinkTypes.FirstOrDefault(item => item.Id == linkId) ?? throw PlmStore.NotFound($"Тип связи {linkId} не найден"))));
         custom.MapGet("/types-links-by-id/{ids}/attributes", (PlmStore store, string ids) => Read(store, () => TypeLinkAttributes(store, ids)));
 
         api.MapGroup("/ConfMetadata").MapGet("/get-all-type-links", (PlmStore store, [FromQuery] string typeId) =>
             Read(store, () => AllTypeLinks(store, store.TypeById(Int(typeId, nameof(typeId))))));
-
-        RouteGroupBuilder external = api.MapGroup("/ExternalObjects");
-        external.MapGet("/get-types-associations", (PlmStore store) => Read(store, () => store.TypeAssociations.ToList()));
-        external.MapGet("/get-bo-independent-attr-binding-rules", (PlmStore store, [FromQuery] string typeName, [FromQuery] string attributeName) =>
-            Read(store, () => AttributeBindingRules(store, typeName, attributeName)));
-        external.MapGet("/get-bo-independent-link-attr-binding-rules",
-            (PlmStore store, [FromQuery] string typeName, [FromQuery] string parentTypeName, [FromQuery] string linkName, [FromQuery] string attributeName) =>
-                Read(store, () => LinkAttributeBindingRules(store, typeName, parentTypeName, linkName, attributeName)));
-
-        api.MapGroup("/Measure").MapGet("/get-attr-entitys", (PlmStore store, [FromQuery] string idAttr) => Read(store, () => AttributeEntities(store, Int(idAttr, nameof(idAttr)))));
 
         api.MapGroup("/Internal").MapGet("/objects/key-attribute-counter", (PlmStore store, [FromQuery] string[] typeNames, [FromQuery] string keyAttrMask, [FromQuery] string orderAsc) =>
             Read(store, () => KeyAttributeCounter(store, typeNames, keyAttrMask)));
@@ -66,9 +52,6 @@ public static class MetadataEndpoints
         int.TryParse(Required(value, name), NumberStyles.Integer, CultureInfo.InvariantCulture, out int result)
             ? result
             : throw new StandInException(400, $"Параметр {name} должен быть целым числом", $"Параметр {name}: '{value}' не целое число");
-
-    private static GetLinkListOutputDto LinkTypeDto(LinkTypeRecord linkType) =>
-        new() { Id = linkType.Id, Name = linkType.Name, InverseName = linkType.InverseName ?? string.Empty };
 
     private static GetTypeListOutputDto TypeDto(TypeRecord type) => new() { Id = type.Id, Name = type.Name, IsDocument = type.IsDocument ? 1 : 0 };
 
@@ -248,46 +231,6 @@ public static class MetadataEndpoints
             IsStructural = linkType.IsVertical ? 1 : 0,
             IsOrdered = linkType.IsOrdered ? 1 : 0
         };
-    }
-
-    private static TypeAssociationDto Association(PlmStore store, string typeName) =>
-        store.TypeAssociations.FirstOrDefault(item => item.Name == store.TypeByName(Required(typeName, nameof(typeName))).Name);
-
-    private static List<GetBOIndependentAttrBindingRulesOutputDto> AttributeBindingRules(PlmStore store, string typeName, string attributeName)
-    {
-        TypeAssociationDto association = Association(store, typeName);
-        string attribute = store.AttributeByName(Required(attributeName, nameof(attributeName))).Name;
-        return (association?.IndependentAttrAssociations ?? new List<IndependentAttrAssociationDto>())
-            .Where(item => item.Name == attribute)
-            .SelectMany(item => item.BindingRules)
-            .Select(rule => new GetBOIndependentAttrBindingRulesOutputDto { Id = rule.Id, Name = rule.Name })
-            .ToList();
-    }
-
-    private static List<GetBOIndependentLinkAttrBindingRulesOutputDto> LinkAttributeBindingRules(PlmStore store, string typeName, string parentTypeName,
-        string linkName, string attributeName)
-    {
-        TypeAssociationDto association = Association(store, typeName);
-        string parent = store.TypeByName(Required(parentTypeName, nameof(parentTypeName))).Name;
-        LinkTypeRecord link = store.LinkTypeByName(Required(linkName, nameof(linkName)));
-        string attribute = store.AttributeByName(Required(attributeName, nameof(attributeName))).Name;
-        return (association?.IndependentLinkAttrAssociations ?? new List<IndependentLinkAttrAssociationDto>())
-            .Where(item => item.ParentName == parent && (item.LinkName == link.Name || item.LinkName == link.InverseName) && item.Name == attribute)
-            .SelectMany(item => item.BindingRules)
-            .Select(rule => new GetBOIndependentLinkAttrBindingRulesOutputDto { Id = rule.Id, Name = rule.Name })
-            .ToList();
-    }
-
-    /// <summary>
-    /// The objects (versions) that carry a value of the attribute, with that value.
-    /// </summary>
-    private static List<GetAttrEntitiesOutputDto> AttributeEntities(PlmStore store, int attributeId)
-    {
-        AttributeRecord attribute = store.Attributes.FirstOrDefault(item => item.Id == attributeId) ?? throw PlmStore.NotFound($"Атрибут {attributeId} не найден");
-        return store.Versions.OrderBy(item => item.Id)
-            .Where(version => version.Attributes.TryGetValue(attribute.Name, out AttributeValue value) && value?.Value != null)
-            .Select(version => new GetAttrEntitiesOutputDto { Id = version.Id, Name = version.Product, Value = version.Attributes[attribute.Name].Value })
-            .ToList();
     }
 
     /// <summary>

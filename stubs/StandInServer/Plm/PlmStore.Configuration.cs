@@ -30,13 +30,6 @@ public partial class PlmStore
     public List<VariantMemberRecord> VariantMembers { get; set; } = new();
 
     /// <summary>
-    /// The versions assigned to change groups.
-    /// </summary>
-    public List<ChangeGroupObjectRecord> ChangeGroupObjects { get; set; } = new();
-
-    public List<ObjectConfigRecord> ObjectConfigs { get; set; } = new();
-
-    /// <summary>
     /// Each user's current configuration (the change variants chosen) and whether it is used.
     /// </summary>
     public List<CurrentConfigRecord> CurrentConfigs { get; set; } = new();
@@ -52,7 +45,7 @@ public partial class PlmStore
         {
             EffTypes.Select(item => item.Id), Effectivities.Select(item => item.Id), EffRules.Select(item => item.Id),
             EffRules.SelectMany(item => item.Components).Select(item => item.Id), ChangeGroups.Select(item => item.Id),
-            ChangeVariants.Select(item => item.Id), ObjectConfigs.Select(item => item.Id), SecondaryViews.Select(item => item.Id)
+            ChangeVariants.Select(item => item.Id), SecondaryViews.Select(item => item.Id)
         }.SelectMany(ids => ids).DefaultIfEmpty(0).Max();
         if (LastId < max)
         {
@@ -155,8 +148,6 @@ public partial class PlmStore
         }
 
         ChangeGroups.Remove(group);
-        ChangeGroupObjects.RemoveAll(item => item.ChangeGroupId == group.Id);
-        ObjectConfigs.ForEach(config => config.Entries.RemoveAll(item => item.ChangeGroupId == group.Id));
     }
 
     public void RemoveChangeVariant(ChangeVariantRecord variant)
@@ -164,7 +155,6 @@ public partial class PlmStore
         ChangeVariants.Remove(variant);
         VariantMembers.RemoveAll(item => item.VariantId == variant.Id);
         CurrentConfigs.ForEach(config => config.VariantIds.Remove(variant.Id));
-        ObjectConfigs.ForEach(config => config.Entries.RemoveAll(item => item.ChangeVariantId == variant.Id));
     }
 }
 
@@ -186,8 +176,7 @@ public class EffTypeRecord
 }
 
 /// <summary>
-/// An effectivity of a version (LinkId 0; FinalProductId the end product it holds for, 0 for any) or of a link
-/// (VersionId the end product it holds for, 0 for any). A value is a list of single values and ranges
+/// An effectivity of a link (VersionId the end product it holds for, 0 for any). A value is a list of single values and ranges
 /// ("1..10", open ends allowed) separated by ',' or ';'.
 /// </summary>
 public class EffectivityRecord
@@ -199,8 +188,6 @@ public class EffectivityRecord
     public int VersionId { get; set; }
 
     public int LinkId { get; set; }
-
-    public int FinalProductId { get; set; }
 
     /// <summary>
     /// Values by attribute name.
@@ -315,34 +302,6 @@ public class VariantMemberRecord
     public int VariantId { get; set; }
 
     public int LinkId { get; set; }
-}
-
-public class ChangeGroupObjectRecord
-{
-    public int ChangeGroupId { get; set; }
-
-    public int VersionId { get; set; }
-}
-
-/// <summary>
-/// A named configuration of a version: the variant chosen in each change group of its structure.
-/// </summary>
-public class ObjectConfigRecord
-{
-    public int Id { get; set; }
-
-    public int VersionId { get; set; }
-
-    public string Name { get; set; }
-
-    public List<ObjectConfigEntry> Entries { get; set; } = new();
-}
-
-public class ObjectConfigEntry
-{
-    public int ChangeGroupId { get; set; }
-
-    public int ChangeVariantId { get; set; }
 }
 
 public class CurrentConfigRecord

@@ -75,16 +75,6 @@ public partial class PlmStore
 
     public VersionRecord VersionById(int id) => Versions.FirstOrDefault(item => item.Id == id) ?? throw NotFound($"Объект {id} не найден");
 
-    /// <summary>
-    /// The version named by type, product and version number, as the PLM names an object.
-    /// </summary>
-    public VersionRecord VersionByName(string typeName, string product, string version)
-    {
-        int typeId = TypeByName(typeName).Id;
-        return Versions.FirstOrDefault(item => item.TypeId == typeId && item.Product == product && (string.IsNullOrEmpty(version) || item.Version == version))
-            ?? throw NotFound($"Объект '{typeName}' '{product}' '{version}' не найден");
-    }
-
     public LinkRecord LinkById(int id) => Links.FirstOrDefault(item => item.Id == id) ?? throw NotFound($"Связь {id} не найдена");
 
     /// <summary>
@@ -133,8 +123,6 @@ public class TypeRecord
     /// Ids of the states objects of this type may take.
     /// </summary>
     public List<int> States { get; set; } = new();
-
-    public string Icon { get; set; }
 }
 
 public class LinkTypeRecord

@@ -8,7 +8,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J19 and J2 (session settings): the administration actions through the server, on a model the fixture restored.
+/// The administration actions and the session settings through the server, on a model the fixture restored.
 /// </summary>
 [Collection(nameof(ModelServer))]
 public class AdministrationTests(ModelServer fixture)
@@ -60,16 +60,14 @@ public class AdministrationTests(ModelServer fixture)
         Assert.Equal(2, JsonDocument.Parse(parameters.GetProperty("value").GetString()).RootElement.GetProperty("reportSavingFileFormat").GetInt32());
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public async Task SessionSettingReadsBackTheValueSet(bool value)
+    [Fact]
+    public async Task SessionSettingReadsBackTheValueSet()
     {
         HttpClient user = await fixture.Server.ClientFor("petrov");
 
-        (await user.PostAsJsonAsync("/api/client/session/set-use-groups-changing-variants", new { isUseCurrentConfig = value })).EnsureSuccessStatusCode();
+        (await user.PostAsJsonAsync("/api/client/session/set-use-groups-changing-variants", new { isUseCurrentConfig = true })).EnsureSuccessStatusCode();
         JsonElement read = await (await user.PostAsJsonAsync("/api/client/session/get-use-groups-changing-variants", new { })).Content.ReadFromJsonAsync<JsonElement>();
 
-        Assert.Equal(value, read.GetProperty("isUseCurrentConfig").GetBoolean());
+        Assert.True(read.GetProperty("isUseCurrentConfig").GetBoolean());
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J8: attributes of objects and of link entries, and controlled parameters, through the server on the stand-in,
+/// Attributes of objects and of link entries, and controlled parameters, through the server on the stand-in,
 /// changed inside a checkout (the tech-data-context header names it; outside one every attribute is read-only).
 /// </summary>
 [Collection(nameof(ModelServer))]
@@ -53,10 +53,10 @@ public class AttributesTests(ModelServer fixture)
     private async Task<Context> Open()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J8");
+        var plm = await PlmData.Create(fixture, "attributes");
         int assembly = await plm.Object("Сборочная единица", "ASM");
         var context = new Context(user, plm, 0, assembly);
-        int checkout = (await Post(context, "/api/checkouts/create", new { objectId = assembly, description = "J8" })).Body.GetProperty("id").GetInt32();
+        int checkout = (await Post(context, "/api/checkouts/create", new { objectId = assembly, description = "attributes" })).Body.GetProperty("id").GetInt32();
         return context with { Checkout = checkout };
     }
 

@@ -9,7 +9,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J17: a 3D viewing session keyed by the route's GUID; open prepares the object's c3d view in the PLM and points the
+/// A 3D viewing session keyed by the route's GUID; open prepares the object's c3d view in the PLM and points the
 /// session at it, update points it at another object's model, close deletes it.
 /// </summary>
 [Collection(nameof(ModelServer))]
@@ -19,7 +19,7 @@ public class C3dSessionsTests(ModelServer fixture)
     public async Task SessionOpensShowsAnotherModelAndCloses()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J17");
+        var plm = await PlmData.Create(fixture, "c3d");
         int part = await plm.Object("Деталь", "PART");
         int first = await plm.Object("Документ", "DOC1"), second = await plm.Object("Документ", "DOC2");
         await plm.Link(part, first, "Документация");
@@ -45,7 +45,7 @@ public class C3dSessionsTests(ModelServer fixture)
     public async Task UnknownObjectsObjectsWithoutFilesAndUnknownSessionsAreRefused()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J17");
+        var plm = await PlmData.Create(fixture, "c3d");
         int part = await plm.Object("Деталь", "PART");
         Guid session = Guid.NewGuid();
 

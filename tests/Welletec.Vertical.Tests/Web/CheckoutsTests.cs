@@ -5,7 +5,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J10: checkouts through the server on the stand-in: objects taken into a checkout are changed there (requests with the
+/// Checkouts through the server on the stand-in: objects taken into a checkout are changed there (requests with the
 /// tech-data-context header naming it) and the changes are seen outside only after check-in.
 /// </summary>
 [Collection(nameof(ModelServer))]
@@ -50,13 +50,13 @@ public class CheckoutsTests(ModelServer fixture)
     public async Task ChangesMadeInACheckoutAreSeenOutsideOnlyAfterCheckIn()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J10");
+        var plm = await PlmData.Create(fixture, "checkouts");
         int assembly = await plm.Object("Сборочная единица", "ASM", "Узел"), part = await plm.Object("Деталь", "PART", "Вал");
         await plm.Link(assembly, part, "Состоит из ...");
 
-        var (_, created) = await Post(user, "/api/checkouts/create", new { objectId = assembly, description = "J10" });
+        var (_, created) = await Post(user, "/api/checkouts/create", new { objectId = assembly, description = "checkouts" });
         int checkout = JsonDocument.Parse(created).RootElement.GetProperty("id").GetInt32();
-        Assert.Equal("J10, 1 (Сборочная единица)", JsonDocument.Parse(created).RootElement.GetProperty("description").GetString());
+        Assert.Equal("checkouts, 1 (Сборочная единица)", JsonDocument.Parse(created).RootElement.GetProperty("description").GetString());
         Assert.Equal(204, (await Post(user, $"/api/checkouts/{checkout}/connect", new { })).Status);
         Assert.Equal(204, (await Post(user, $"/api/checkouts/{checkout}/add-object", new { id = part }, checkout)).Status);
         Assert.Equal(checkout.ToString(), await CheckoutOf(user, part));
@@ -76,7 +76,7 @@ public class CheckoutsTests(ModelServer fixture)
     public async Task AnObjectLockedByAnotherCheckoutIsRefusedAndCancelLeavesItAsItWas()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J10");
+        var plm = await PlmData.Create(fixture, "checkouts");
         int part = await plm.Object("Деталь", "PART", "Вал"), technology = await plm.Object("Технология", "TP");
         int first = await Create(user, part, "first"), second = await Create(user, technology, "second");
         Dictionary<int, string> all = await All(user);

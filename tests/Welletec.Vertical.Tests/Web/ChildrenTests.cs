@@ -6,7 +6,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J7: children and structure of an object (create, copy, move, bind, renumber, gathering), read back through get-all.
+/// Children and structure of an object (create, copy, move, bind, renumber, gathering), read back through get-all.
 /// Seed 500 is an assembly (type 104), 540 a part bound to the reference-data location std-parts/bolts/m10x40.
 /// </summary>
 [Collection(nameof(ModelServer))]

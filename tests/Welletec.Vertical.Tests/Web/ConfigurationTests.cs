@@ -11,7 +11,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J3: global and user settings, presentation models and plug-in names through the server; a global save reaches NotificationHub clients.
+/// Global and user settings, presentation models and plug-in names through the server; a global save reaches NotificationHub clients.
 /// </summary>
 [Collection(nameof(ModelServer))]
 public class ConfigurationTests(ModelServer fixture)

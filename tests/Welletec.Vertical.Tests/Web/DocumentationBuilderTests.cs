@@ -9,8 +9,8 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J15: documentation built by the report builder (part 004), which the server starts as a child process, on a
-/// technology with operations and the route card template of the report builder settings; J20: the program run by hand.
+/// Documentation built by the report builder (part 004), which the server starts as a child process, on a
+/// technology with operations and the route card template of the report builder settings; and the report builder program run by hand.
 /// </summary>
 [Collection(nameof(ModelServer))]
 public class DocumentationBuilderTests(ModelServer fixture)
@@ -103,7 +103,7 @@ public class DocumentationBuilderTests(ModelServer fixture)
             Assert.Equal(TechProcessState.Succeed, await ModelServer.RunAction(admin, action));
         }
 
-        var plm = await PlmData.Create(fixture, "J15");
+        var plm = await PlmData.Create(fixture, "builder");
         int technology = await plm.Object("Технология", "TP", "Техпроцесс");
         await plm.Link(technology, await plm.Object("Операция", "005", "Токарная"), "Операции технологии");
         await plm.Link(technology, await plm.Object("Операция", "010", "Фрезерная"), "Операции технологии");

@@ -7,7 +7,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J16: designations of a documents package assigned through a report builder session, then registered and restored
+/// Designations of a documents package assigned through a report builder session, then registered and restored
 /// from the registration cards.
 /// </summary>
 [Collection(nameof(ModelServer))]
@@ -33,11 +33,11 @@ public class DocumentationDesignationsTests(ModelServer fixture)
         }
 
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J16");
+        var plm = await PlmData.Create(fixture, "designations");
         int technology = await plm.Object("Технология", "TP", "Техпроцесс");
         await plm.Link(technology, await plm.Object("Операция", "005", "Токарная"), "Операции технологии");
         await plm.Link(technology, await plm.Object("Операция", "010", "Фрезерная"), "Операции технологии");
-        int checkout = (await Post(user, "/api/checkouts/create", new { objectId = technology, description = "J16" }, 0)).Json.GetProperty("id").GetInt32();
+        int checkout = (await Post(user, "/api/checkouts/create", new { objectId = technology, description = "designations" }, 0)).Json.GetProperty("id").GetInt32();
         int package = (await Post(user, "/api/documentation/packages/create", new { technologyId = technology, packageKeyAttribute = plm.Name("SET"),
             parameters = new { generatePackage = true, templates = new[] { new { key = RouteCard, name = "Маршрутная карта" } } } }, checkout)).Json.GetInt32();
 
@@ -84,7 +84,7 @@ public class DocumentationDesignationsTests(ModelServer fixture)
         HttpClient user = await fixture.Server.ClientFor("ivanov");
         Assert.Equal(404, (await Post(user, $"sessions/{Guid.NewGuid()}/get-state", new { }, 0)).Status);
         Assert.Equal(404, (await Post(user, $"sessions/{Guid.NewGuid()}/stop", new { }, 0)).Status);
-        int technology = await (await PlmData.Create(fixture, "J16")).Object("Технология", "TP");
+        int technology = await (await PlmData.Create(fixture, "designations")).Object("Технология", "TP");
         Assert.Equal(404, (await Post(user, "sessions/start", new { documentsPackageId = technology, action = 0 }, 0)).Status);
         Assert.Equal(404, (await Post(user, "restore-designations", new { documentsPackageId = technology }, 0)).Status);
     }

@@ -10,7 +10,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J14: documents packages of a technology through the server on the stand-in, with the documentation parameters and
+/// Documents packages of a technology through the server on the stand-in, with the documentation parameters and
 /// the templates that the restore actions store.
 /// </summary>
 [Collection(nameof(ModelServer))]
@@ -27,7 +27,7 @@ public class DocumentationPackagesTests(ModelServer fixture)
         Assert.Equal(TechProcessState.Succeed, await ModelServer.RunAction(admin, RestoreGlobalSettingsId));
         Assert.Equal(TechProcessState.Succeed, await ModelServer.RunAction(admin, RestoreReportBuilderSettingsId));
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J14");
+        var plm = await PlmData.Create(fixture, "packages");
         int technology = await plm.Object("Технология", "TP"), operation = await plm.Object("Операция", "005"), control = await plm.Object("Операция контроля", "010");
         await plm.Link(technology, operation, "Операции технологии");
         await plm.Link(technology, control, "Операции технологии");
@@ -38,7 +38,7 @@ public class DocumentationPackagesTests(ModelServer fixture)
         JsonElement routeCard = Assert.Single(defaults.GetProperty("templates").EnumerateArray());
         Assert.Equal((RouteCardKey, 0), (routeCard.GetProperty("key").GetString(), routeCard.GetProperty("state").GetInt32()));
 
-        var (_, created) = await Post(user, "/api/checkouts/create", new { objectId = technology, description = "J14" });
+        var (_, created) = await Post(user, "/api/checkouts/create", new { objectId = technology, description = "packages" });
         int checkout = created.GetProperty("id").GetInt32();
         var (status, id) = await Post(user, "create", new { technologyId = technology, packageKeyAttribute = plm.Name("SET"),
             parameters = new { generatePackage = true, endToEndNumberingStart = 3, templates = new[] { new { key = RouteCardKey, name = "Маршрутная карта" } } } }, checkout);
@@ -68,7 +68,7 @@ public class DocumentationPackagesTests(ModelServer fixture)
     {
         HttpClient admin = await fixture.Server.ClientFor("admin");
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J14");
+        var plm = await PlmData.Create(fixture, "packages");
         int technology = await plm.Object("Технология", "TP");
         try
         {
@@ -91,7 +91,7 @@ public class DocumentationPackagesTests(ModelServer fixture)
     public async Task PackageRequestsAreRefused()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J14");
+        var plm = await PlmData.Create(fixture, "packages");
         int technology = await plm.Object("Технология", "TP"), operation = await plm.Object("Операция", "005"), loose = await plm.Object("Комплект ТД", "SET");
 
         Assert.Equal(404, (await Post(user, "get-default-parameters", operation)).Status);

@@ -7,7 +7,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J13: report templates (type 116 Шаблон ТД) and templates packages (117 Комплект шаблонов ТД, link "Состоит из ...")
+/// Report templates (type 116 Шаблон ТД) and templates packages (117 Комплект шаблонов ТД, link "Состоит из ...")
 /// through the server on the stand-in.
 /// </summary>
 [Collection(nameof(ModelServer))]
@@ -77,7 +77,7 @@ public class DocumentationTemplatesTests(ModelServer fixture)
         JsonElement readB = await Json(user, $"{Base}/get-by-id", b);
         Assert.Equal((renamed, "МК", true), (readB.GetProperty("name").GetString(), readB.GetProperty("code").GetString(), readB.GetProperty("isOperational").GetBoolean()));
 
-        var plm = await PlmData.Create(fixture, "J13");
+        var plm = await PlmData.Create(fixture, "templates");
         int package = await plm.Object("Комплект шаблонов ТД", "Комплект");
         foreach (string child in new[] { renamed, nameA })
         {

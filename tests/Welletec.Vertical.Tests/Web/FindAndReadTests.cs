@@ -7,7 +7,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J5: finding and reading objects of an assembly made in the PLM: two parts, one with its material and one
+/// Finding and reading objects of an assembly made in the PLM: two parts, one with its material and one
 /// without (the model's verification script of a part asks for it), a part bound to a reference-data location
 /// and a document.
 /// </summary>
@@ -20,7 +20,7 @@ public class FindAndReadTests(ModelServer fixture)
     public async Task ObjectsOfAStructureAreFoundAndRead()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J5");
+        var plm = await PlmData.Create(fixture, "find");
         int assembly = await plm.Object("Сборочная единица", "ASM", "Узел");
         int first = await plm.Object("Деталь", "P1"), second = await plm.Object("Деталь", "P2");
         string location = "std-parts/bolts/" + plm.Name("M8");
@@ -63,7 +63,7 @@ public class FindAndReadTests(ModelServer fixture)
     public async Task ExistsAsksForAKnownTypeAndAFreeName()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J5");
+        var plm = await PlmData.Create(fixture, "find");
         await plm.Object("Деталь", "P1");
 
         HttpResponseMessage free = await user.PostAsJsonAsync("/api/objects/exists", new { typeId = Part, name = plm.Name("P2") });
@@ -79,7 +79,7 @@ public class FindAndReadTests(ModelServer fixture)
     public async Task UnknownObjectsAndBrokenLinkChainsAreRefused()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J5");
+        var plm = await PlmData.Create(fixture, "find");
         int assembly = await plm.Object("Сборочная единица", "ASM");
         int first = await plm.Link(assembly, await plm.Object("Деталь", "P1"), "Состоит из ...");
         int second = await plm.Link(assembly, await plm.Object("Деталь", "P2"), "Состоит из ...");

@@ -6,7 +6,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J6: creating, versioning, moving through states, running type functions of, connecting and deleting objects,
+/// Creating, versioning, moving through states, running type functions of, connecting and deleting objects,
 /// through the server on the stand-in. Types: 103 Деталь, 104 Сборочная единица, 105 Технология; link type 200.
 /// </summary>
 [Collection(nameof(ModelServer))]
@@ -67,7 +67,7 @@ public class ObjectLifecycleTests(ModelServer fixture)
         JsonElement linked = (await Post(user, $"/api/objects/{owner}/get-linked-objects", new { linksTypes = new[] { "Шаблон технологии" }, objectsTypes = Array.Empty<string>(), objectsStates = Array.Empty<string>() })).Body;
         Assert.Equal(connected.GetProperty("id").GetInt32(), Assert.Single(linked.EnumerateArray()).GetProperty("id").GetInt32());
 
-        int checkout = (await Post(user, "/api/checkouts/create", new { objectId = assembly, description = "J6" })).Body.GetProperty("id").GetInt32();
+        int checkout = (await Post(user, "/api/checkouts/create", new { objectId = assembly, description = "lifecycle" })).Body.GetProperty("id").GetInt32();
         JsonElement deleted = (await Post(user, "/api/objects/delete-multiple", new object[] { new { objectId = newPart, linkId = link, parentId = assembly }, new { objectId = int.MaxValue } }, checkoutId: checkout)).Body;
         Assert.Equal(new[] { true, false }, deleted.EnumerateArray().Select(item => item.GetProperty("wasDelete").GetBoolean()));
         Assert.Equal(404, (await Read(user, newPart)).Status);

@@ -8,7 +8,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J4: the client's objects tree over a technology made in the PLM, with the presentation model and the tree
+/// The client's objects tree over a technology made in the PLM, with the presentation model and the tree
 /// configuration that the restore actions store.
 /// </summary>
 [Collection(nameof(ModelServer))]
@@ -30,7 +30,7 @@ public class ObjectsTreeTests(ModelServer fixture)
         HttpClient user = await fixture.Server.ClientFor("ivanov");
         JsonElement settings = JsonDocument.Parse(await (await user.PostAsJsonAsync("/api/configuration/global/settings/get-all", new { })).Content.ReadAsStringAsync()).RootElement;
         string[] columns = settings.GetProperty("treeConfigurations")[0].GetProperty("columns").EnumerateArray().Select(item => item.GetProperty("key").GetString()).ToArray();
-        var plm = await PlmData.Create(fixture, "J4");
+        var plm = await PlmData.Create(fixture, "tree");
         int technology = await plm.Object("Технология", "TP", "Техпроцесс");
         int first = await plm.Object("Операция", "005", "Токарная"), second = await plm.Object("Операция", "010", "Фрезерная");
         int step = await plm.Object("Переход", "005.01");
@@ -58,7 +58,7 @@ public class ObjectsTreeTests(ModelServer fixture)
         HttpClient admin = await fixture.Server.ClientFor("admin");
         Assert.Equal(TechProcessState.Succeed, await ModelServer.RunAction(admin, RestorePresentationModelsId));
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J4");
+        var plm = await PlmData.Create(fixture, "tree");
         int part = await plm.Object("Деталь", "PART");
         await plm.Link(part, await plm.Object("Технология", "TP"), "Технология изделия");
 
@@ -73,7 +73,7 @@ public class ObjectsTreeTests(ModelServer fixture)
     public async Task TreeRequestsAreRefused()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J4");
+        var plm = await PlmData.Create(fixture, "tree");
         int assembly = await plm.Object("Сборочная единица", "ASM");
         int part = await plm.Object("Деталь", "PART");
         int link = await plm.Link(assembly, part, "Состоит из ...");

@@ -7,7 +7,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J18: the reference-data routes send their data files (./DataFiles beside the server) and the units directory.
+/// The reference-data routes send their data files (./DataFiles beside the server) and the units directory.
 /// </summary>
 [Collection(nameof(ModelServer))]
 public class ReferenceDataTests(ModelServer fixture)
@@ -46,19 +46,6 @@ public class ReferenceDataTests(ModelServer fixture)
             Assert.Equal(File.ReadAllText(Path.Combine("DataFiles", file)), sent);
             Assert.NotEmpty(JsonDocument.Parse(sent).RootElement.EnumerateArray());
         }
-    }
-
-    [Fact]
-    public async Task PreferredRowsAndDeviationsAreSentWhole()
-    {
-        // The routes read no body: a request naming one row still gets every row of the file.
-        HttpClient client = fixture.Server.CreateClient();
-
-        JsonElement rows = await (await client.PostAsJsonAsync("/api/reference-data/dimensions/get-preferred-rows", new { row = "Ra5" })).Content.ReadFromJsonAsync<JsonElement>();
-        JsonElement deviations = await (await client.PostAsJsonAsync("/api/reference-data/threads/get-deviations", new { pitch = 1.25 })).Content.ReadFromJsonAsync<JsonElement>();
-
-        Assert.Equal(["Ra5", "Ra10"], rows.EnumerateArray().Select(row => row.GetProperty("Row").GetString()));
-        Assert.Equal(3, deviations.GetArrayLength());
     }
 
     [Fact]

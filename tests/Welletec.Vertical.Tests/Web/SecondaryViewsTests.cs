@@ -7,7 +7,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J9: secondary views of a document, which 002 reads as the files of the document version, numbered in the PLM's
+/// Secondary views of a document, which 002 reads as the files of the document version, numbered in the PLM's
 /// order, with the creator of the version; the current view is the last one without a parent.
 /// </summary>
 [Collection(nameof(ModelServer))]
@@ -17,7 +17,7 @@ public class SecondaryViewsTests(ModelServer fixture)
     public async Task ViewsOfADocumentAreItsFiles()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J9");
+        var plm = await PlmData.Create(fixture, "views");
         int part = await plm.Object("Деталь", "PART");
         int document = await plm.Object("Документ", "DOC", "Чертёж");
         await plm.Link(part, document, "Документация");
@@ -45,7 +45,7 @@ public class SecondaryViewsTests(ModelServer fixture)
     public async Task UnknownViewsObjectsWithoutFilesAndNonDocumentsAreRefused()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J9");
+        var plm = await PlmData.Create(fixture, "views");
         int part = await plm.Object("Деталь", "PART");
         int empty = await plm.Object("Документ", "EMPTY");
         int document = await plm.Object("Документ", "DOC");

@@ -6,7 +6,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J1 and J2 (tokens): the server started with its settings against a stand-in that holds no model yet.
+/// The server description and the token checks: the server started with its settings against a stand-in that holds no model yet.
 /// </summary>
 public class StartTests(StandIn standIn) : IClassFixture<StandIn>
 {

@@ -6,7 +6,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J11: technologies through the server on the stand-in: a template technology (the model's type "Типовая технология",
+/// Technologies through the server on the stand-in: a template technology (the model's type "Типовая технология",
 /// marked as a template) fills a technology's structure, which is unlinked again; operations, templated parts of a
 /// prototype and renumbering under a technology.
 /// </summary>
@@ -32,12 +32,12 @@ public class TechnologiesTests(ModelServer fixture)
     public async Task TechnologyIsFilledFromTemplateAndUnlinked()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J11");
+        var plm = await PlmData.Create(fixture, "technologies");
         int template = await plm.Object("Типовая технология", "TT"), target = await plm.Object("Технология", "TP");
         await plm.Link(template, await plm.Object("Операция", "005"), "Операции технологии");
         await plm.Link(template, await plm.Object("Операция", "010"), "Операции технологии");
         await plm.Link(target, await plm.Object("Операция", "001"), "Операции технологии");
-        int checkout = (await Post(user, "/api/checkouts/create", new { objectId = target, description = "J11" })).Body.GetProperty("id").GetInt32();
+        int checkout = (await Post(user, "/api/checkouts/create", new { objectId = target, description = "technologies" })).Body.GetProperty("id").GetInt32();
 
         JsonElement all = (await Post(user, "/api/technologies/get-all", new { filterName = plm.Name("*") })).Body;
         var filled = await Post(user, $"/api/technologies/{target}/fill-structure-by-template", new { id = template }, checkout);
@@ -63,7 +63,7 @@ public class TechnologiesTests(ModelServer fixture)
     public async Task OperationsTemplatedPartsAndRenumbering()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J11");
+        var plm = await PlmData.Create(fixture, "technologies");
         int technology = await plm.Object("Технология", "TP"), workshop = await plm.Object("Цех", "W");
         await plm.Link(technology, await plm.Object("Операция", "005"), "Операции технологии");
         await plm.Link(technology, workshop, "Цеха технологии");
@@ -74,7 +74,7 @@ public class TechnologiesTests(ModelServer fixture)
         int second = await plm.Link(assembly, await plm.Object("Деталь", "P2"), "Состоит из ...");
         int prototype = await plm.Object("Технология", "PROTO"), variant = await plm.Object("Технология", "VAR");
         await plm.Link(prototype, variant, "Варианты технологии");
-        int checkout = (await Post(user, "/api/checkouts/create", new { objectId = technology, description = "J11" })).Body.GetProperty("id").GetInt32();
+        int checkout = (await Post(user, "/api/checkouts/create", new { objectId = technology, description = "technologies" })).Body.GetProperty("id").GetInt32();
 
         JsonElement operations = (await Post(user, $"/api/technologies/{technology}/get-all-operations", new { })).Body;
         JsonElement parts = (await Post(user, $"/api/technologies/{variant}/get-templated-parts", new { })).Body;
@@ -95,7 +95,7 @@ public class TechnologiesTests(ModelServer fixture)
     public async Task TechnologyRequestsAreRefused()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J11");
+        var plm = await PlmData.Create(fixture, "technologies");
         int part = await plm.Object("Деталь", "PART"), technology = await plm.Object("Технология", "TP"), other = await plm.Object("Технология", "TP2");
 
         Assert.Equal(400, (await Post(user, "/api/technologies/get-by-id", new { id = part })).Status);

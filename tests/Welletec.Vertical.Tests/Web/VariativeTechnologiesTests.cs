@@ -7,8 +7,8 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// J12: a prototype technology with a variant made for a part, objects changed, excluded and restored in the variant,
-/// states read back by variants, a version of the prototype and change groups carried from the prototype to its variants.
+/// A prototype technology with variants made for three parts, objects changed, excluded and restored in the first variant,
+/// states read back over several variants, a version of the prototype and change groups carried from the prototype to its variants.
 /// </summary>
 [Collection(nameof(ModelServer))]
 public class VariativeTechnologiesTests(ModelServer fixture)
@@ -19,7 +19,7 @@ public class VariativeTechnologiesTests(ModelServer fixture)
     public async Task VariantIsMadeChangedRestoredVersionedAndGetsTheChangeGroups()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J12");
+        var plm = await PlmData.Create(fixture, "variants");
         int part = await plm.Object("Деталь", "PART"), part2 = await plm.Object("Деталь", "PART2"), part3 = await plm.Object("Деталь", "PART3");
         int prototype = await plm.Object("Технология", "PROTO"), first = await plm.Object("Операция", "005"), second = await plm.Object("Операция", "010");
         int firstLink = await plm.Link(prototype, first, "Операции технологии"), secondLink = await plm.Link(prototype, second, "Операции технологии");
@@ -38,7 +38,7 @@ public class VariativeTechnologiesTests(ModelServer fixture)
         await Read(user, $"variants/{variant}/exclude-object", new { id = links[second] });
         Assert.Equal(Excluded, await State(user, prototype, secondLink, variant));
 
-        int checkout = (await Read(user, "/api/checkouts/create", new { objectId = variant, description = "J12" })).GetProperty("id").GetInt32();
+        int checkout = (await Read(user, "/api/checkouts/create", new { objectId = variant, description = "variants" })).GetProperty("id").GetInt32();
         await Read(user, $"variants/{variant}/restore-object", new { linkId = secondLink, isRestoreSingleObject = true }, checkout);
         Assert.Equal(Original, await State(user, prototype, secondLink, variant));
 
@@ -64,7 +64,7 @@ public class VariativeTechnologiesTests(ModelServer fixture)
     public async Task VariantRequestsAreRefused()
     {
         HttpClient user = await fixture.Server.ClientFor("ivanov");
-        var plm = await PlmData.Create(fixture, "J12");
+        var plm = await PlmData.Create(fixture, "variants");
         int part = await plm.Object("Деталь", "PART"), prototype = await plm.Object("Технология", "PROTO");
         int operation = await plm.Object("Операция", "005");
         int link = await plm.Link(prototype, operation, "Операции технологии");
