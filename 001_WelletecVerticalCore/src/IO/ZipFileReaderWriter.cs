@@ -307,7 +307,7 @@ namespace Welletec.Vertical.Core.IO
                 throw new ObjectDisposedException(GetType().Name);
             }
 
-            ZipArchiveEntry? entry = Repository.GetDirectory("model").GetEntry("config.xml");
+            ZipArchiveEntry? entry = Repository.GetEntry("config.xml");
             if (entry is null)
             {
                 throw new FormatException(Resources.ConfigurationDataNotFound);
