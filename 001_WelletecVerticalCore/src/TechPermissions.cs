@@ -33,10 +33,9 @@ namespace Welletec.Vertical.Core
                 throw new ArgumentException("Перечень параметров должен иметь хотя бы один параметр.");
             }
 
-            // Starts from all bits 0..9 set (1023) and ANDs each set in, so the result holds only
-            // rights present in every set; bit 10 (1024) is never in the seed and always ends up
-            // cleared, e.g. 1027 & 1027 & 1023 gives 3.
-            Set(permissions.Aggregate(1023, (current, permission) => current & permission.ToInt()));
+            // Starts from all bits 0..10 set (2047) and ANDs each set in, so the result holds only
+            // rights present in every set.
+            Set(permissions.Aggregate(2047, (current, permission) => current & permission.ToInt()));
         }
 
         /// <summary>
