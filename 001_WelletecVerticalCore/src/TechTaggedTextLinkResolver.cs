@@ -113,8 +113,8 @@ namespace Welletec.Vertical.Core
         /// </summary>
         private async Task<string> Resolve(HashSet<int> objectsIds, string taggedText, ITechObject source, string format, bool addUnbreakable, CancellationToken cancellationToken)
         {
-            // A repeated object gives empty text, and the set is never cleared, so an object
-            // referenced twice in separate branches also resolves to empty the second time.
+            // An object already on the current resolution path gives empty text; the object is
+            // removed from the set on return, so separate branches may reference it again.
             if (objectsIds.Contains(source.Id))
             {
                 return string.Empty;
@@ -188,7 +188,8 @@ namespace Welletec.Vertical.Core
                     case ITechObjectAttribute objectAttribute:
 
                         // Non-breaking grouping only for plain values; link and null values go
-                        // through recursive resolution so that their nested tags are expanded.
+                        // through resolution, recursive when they contain links, so that their
+                        // nested tags are expanded.
                         if (addUnbreakable &&
                             objectAttribute.ObjectTypeAttribute.AttributeType.ValueType != ComplexValueType.Link &&
                             objectAttribute.ObjectTypeAttribute.AttributeType.ValueType != ComplexValueType.Null)
@@ -198,8 +199,12 @@ namespace Welletec.Vertical.Core
                         else
                         {
                             // A null value resolves as empty text.
-                            var text = await Resolve(objectsIds, objectAttribute.Value?.ToString() ?? string.Empty,
-                                objectAttribute.Object, format, addUnbreakable, cancellationToken);
+                            var text = objectAttribute.Value?.ToString() ?? string.Empty;
+                            if (TaggedText.Parse(text).Elements.Any(item => item is TaggedTextLink))
+                            {
+                                text = await Resolve(objectsIds, text,
+                                    objectAttribute.Object, format, addUnbreakable, cancellationToken);
+                            }
 
                             parsedTaggedText.Elements.Insert(index, new TaggedTextRun {Text = text});
                         }
@@ -226,14 +231,20 @@ namespace Welletec.Vertical.Core
                         }
                         else
                         {
-                            var text = await Resolve(objectsIds, linkAttribute.Value?.ToString() ?? string.Empty,
-                                linkAttribute.Link.Object2, format, addUnbreakable, cancellationToken);
+                            var text = linkAttribute.Value?.ToString() ?? string.Empty;
+                            if (TaggedText.Parse(text).Elements.Any(item => item is TaggedTextLink))
+                            {
+                                text = await Resolve(objectsIds, text,
+                                    linkAttribute.Link.Object2, format, addUnbreakable, cancellationToken);
+                            }
                             parsedTaggedText.Elements.Insert(index, new TaggedTextRun { Text = text });
                         }
 
                         break;
                 }
             }
+
+            objectsIds.Remove(source.Id);
 
             var result = parsedTaggedText.ToString();
 
