@@ -176,7 +176,7 @@ static class AssemblyResolver
 
             paths.Add(Path.Combine(welletecInstallPath, "Polynom\\Bin\\Client\\net8.0"));
             paths.Add(Path.Combine(welletecInstallPath, "Polynom\\Bin\\Client\\net8.0", CultureInfo.CurrentUICulture.Name));
-            paths.Add(Path.Combine(welletecInstallPath, "Polynom\\Bin\\Client\\net8.0", CultureInfo.CurrentUICulture.ThreeLetterISOLanguageName));
+            paths.Add(Path.Combine(welletecInstallPath, "Polynom\\Bin\\Client\\net8.0", CultureInfo.CurrentUICulture.TwoLetterISOLanguageName));
             paths.Add(Path.Combine(welletecInstallPath, "Vertical"));
         }
         else
