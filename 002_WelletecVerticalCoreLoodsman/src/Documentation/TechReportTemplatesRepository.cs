@@ -504,7 +504,7 @@ internal class TechReportTemplatesRepository : ITechReportTemplatesRepository
         foreach (var tuple in result)
         {
             // захват семафора
-            await semaphore.WaitAsync();
+            await semaphore.WaitAsync(cancellationToken);
 
             // запуск задачи
             var task = Task
@@ -512,7 +512,9 @@ internal class TechReportTemplatesRepository : ITechReportTemplatesRepository
                 {
                     // Each task writes only its own slot, tuple[1], so the array needs no lock. A
                     // failed load leaves the slot null and the error is swallowed. The semaphore
-                    // is released in finally, so the loop never blocks on a failed task.
+                    // is released in finally, so the loop never blocks on a failed task; a task
+                    // that never starts, the token being cancelled, releases nothing, so the wait
+                    // above takes the token.
                     try
                     {
                         tuple[1] = await TechReportTemplatesRepositoryEntry.Load((tuple[0] as ITechObject)!, cancellationToken);
