@@ -251,7 +251,7 @@ namespace Welletec.Vertical.Core.Loodsman.Documentation
                     {
                         await objectAttributeValue.attribute.SetValue(objectAttributeValue.value, cancellationToken);
                     }
-                }).ContinueWith(_ => semaphore.Release()));
+                }).ContinueWith(t => { semaphore.Release(); return t; }).Unwrap());
             }
 
             await Task.WhenAll(tasks);
