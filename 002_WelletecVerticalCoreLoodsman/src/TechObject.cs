@@ -209,13 +209,12 @@ namespace Welletec.Vertical.Core.Loodsman
         /// <inheritdoc/>
         public async Task<ITechObjectInfo> GetInfo(CancellationToken cancellationToken)
         {
-            // State.Id is read without a null check, so an object with no state throws here,
-            // unlike ToDto which maps a missing state to 0.
+            // A missing state is mapped to 0, the same as in ToDto.
             var objInfo = new TechObjectInfoDto
             {
                 Id = this.Id,
                 Name = this.Name,
-                StateId = this.State.Id,
+                StateId = this.State?.Id ?? 0,
                 TypeId = this.Type.Id,
                 Version = this.Version,
                 AccessLevel = (int)this.AccessLevel,
@@ -506,15 +505,14 @@ namespace Welletec.Vertical.Core.Loodsman
                 TypeId = type?.Id ?? 0,
                 StateId = state?.Id ?? 0,
                 Version = from.Version,
-                IsReadOnly = GetIsReadOnly()
+                IsReadOnly = GetIsReadOnly(from.IdLock, from.AccessLevel)
             };
         }
 
         /// <summary>
-        /// Computed from this object's checkout and access level, not from the version being
-        /// converted, so every version built by ConvertDto inherits the same read-only flag.
+        /// Computed from the given version's checkout and access level.
         /// </summary>
-        private bool GetIsReadOnly()
+        private bool GetIsReadOnly(int checkoutId, int accessLevel)
         {
             // Не авторизован
             if (Repository.Context.CheckoutId == 0)
@@ -523,13 +521,13 @@ namespace Welletec.Vertical.Core.Loodsman
             }
 
             // Зачекиневан кем то другим
-            if (CheckoutId > 0 && Repository.Context.CheckoutId != CheckoutId)
+            if (checkoutId > 0 && Repository.Context.CheckoutId != checkoutId)
             {
                 return true;
             }
 
             // Нет доступа
-            if (AccessLevel < TechObjectAccessLevel.Read)
+            if ((TechObjectAccessLevel)accessLevel < TechObjectAccessLevel.Read)
             {
                 return true;
             }
