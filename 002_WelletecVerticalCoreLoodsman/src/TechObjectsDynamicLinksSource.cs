@@ -358,7 +358,7 @@ internal class TechObjectsDynamicLinksSource : TechObjectsLinksSourceBase, ITech
             return linkedObjects.Any();
         }
 
-        return linkedObjects.Any(obj => typeNamesFilter.Any(typeName => IsInstanceOf(obj.TypeId, typeName)));
+        return linkedObjects.Any(obj => typeNamesFilter.Any(typeName => IsInstanceOf(Repository.Model.ObjectsTypes.GetByExternalId(obj.TypeId)?.Id ?? 0, typeName)));
     }
 
     /// <inheritdoc />
@@ -534,6 +534,9 @@ internal class TechObjectsDynamicLinksSource : TechObjectsLinksSourceBase, ITech
                 OnlyPassedVersions = false,
                 RuleId = Repository.Context.DynamicModeSettings.RuleId,
                 VersionId = rootObjectId,
+                QuickParameterValues = Repository.Context.DynamicModeSettings.Parameters
+                                        .Select(ConvertRuleParameter)
+                                        .ToArray()
             });
 
         if (nodesList?.Any() != true)
@@ -630,7 +633,7 @@ internal class TechObjectsDynamicLinksSource : TechObjectsLinksSourceBase, ITech
                 if (node.ParentVersionId != 0 && node.ParentVersionId != objectId1)
                 {
                     //Если объект сострит ссылку на несколько версий - формируем результаты в виде нескольких ветвей
-                    list = dict[node.ParentVersionId];
+                    list = dict.GetValueOrDefault(node.ParentVersionId);
                     if (list?.Any() == true)
                     {
                         for (int j = 1; j < list.Count; j++)
@@ -688,9 +691,11 @@ internal class TechObjectsDynamicLinksSource : TechObjectsLinksSourceBase, ITech
 
             foreach (var node in path)
             {
-                // A node whose link could not be built, because its objects were not loaded,
-                // yields null here, so a path may hold null entries.
-                links.Add(linksDescriptions.FirstOrDefault(link => link.Id == node.LinkId));
+                // A node whose link could not be built, because its objects were not loaded, is
+                // left out of the path, as in the static source.
+                var linkDescription = linksDescriptions.FirstOrDefault(link => link.Id == node.LinkId);
+                if (linkDescription != null)
+                    links.Add(linkDescription);
             }
 
             result.Add(links);
