@@ -137,7 +137,7 @@ internal class TechObjectsLinkAttribute : ITechObjectsLinkAttribute
                     // When a unit is given, the number is converted by that unit before it is
                     // sent; if the unit is not found, the string is null and the attribute is
                     // deleted below.
-                    stringValue = unit?.Convert(integerValue.Value, true).ToString();
+                    stringValue = unit?.Convert(integerValue.Value, true).ToString(CultureInfo.InvariantCulture);
                 }
                 measurementUnitId = integerValue.MeasurementUnitId;
                 break;
