@@ -59,9 +59,10 @@ namespace Welletec.Vertical.Core.Loodsman
                     continue;
                 if (string.IsNullOrEmpty(l.LinkTypeName))
                     continue;
-                // Throws when Find returns null, and First throws when no matching object-type
-                // link exists.
-                var otl = Repository.Model.ObjectsTypesLinks.Find(object1.Type, object2.Type, Repository.Model.LinksTypes.GetByName(l.LinkTypeName), d)!.First();
+                // Links whose object-type link cannot be resolved are skipped.
+                var otl = Repository.Model.ObjectsTypesLinks.Find(object1.Type, object2.Type, Repository.Model.LinksTypes.GetByName(l.LinkTypeName), d)?.FirstOrDefault();
+                if (otl == null)
+                    continue;
                 var tmp = new TechObjectsLink(l.LinkId, object1, object2, otl, false, null, l.LinkOrder, Repository);
                 result.Add(tmp);
             }
@@ -160,11 +161,10 @@ namespace Welletec.Vertical.Core.Loodsman
                 .Select(async loodsmanDirection =>
                 {
                     var linkedObjects = await loodsmanClient.ObjectInfo.GetLinkedObjects2Async(techObject.Id, linkName, loodsmanDirection, false, false, cancellationToken);
-                    var linksIds = linkedObjects.Where(item => item.LinkId > 0).Select(item => item.TypeId).ToList();
-                    var linkTypes = Repository.Model.LinksTypes.Where(item => linksIds.Contains(item.Id)).ToList();
-                    // IsInstanceOf is given the link type's Id, not the type id of the linked
-                    // object.
-                    return linkTypes.Any(link => IsInstanceOf(link.Id, typeName));
+                    var linkedTypesIds = linkedObjects.Where(item => item.LinkId > 0).Select(item => item.TypeId).ToList();
+                    var linkedTypes = linkedTypesIds.Select(id => Repository.Model.ObjectsTypes.GetByExternalId(id)).Where(type => type != null).ToList();
+                    // IsInstanceOf is given the model type id of each linked object.
+                    return linkedTypes.Any(type => IsInstanceOf(type!.Id, typeName));
                 });
             var results = await Task.WhenAll(tasks);
             return results.Any(hasMatchingLinks => hasMatchingLinks);
@@ -337,10 +337,9 @@ namespace Welletec.Vertical.Core.Loodsman
                 // A path grows upward until it reaches objectId1, a root (parent 0) or a dead end.
                 while (node != null && node.ParentVersionId != 0 && node.ParentVersionId != objectId1)
                 {
-                    // The dictionary indexer throws KeyNotFoundException when the parent version
-                    // is absent from the filtered tree.
-                    var parentForFindNode = treeForFindPath[node.ParentVersionId];
-                    if (parentForFindNode == null || !parentForFindNode.Any()) break;
+                    // A parent version absent from the filtered tree is a dead end.
+                    if (!treeForFindPath.TryGetValue(node.ParentVersionId, out var parentForFindNode)
+                        || parentForFindNode == null || !parentForFindNode.Any()) break;
                     // Every parent after the first forks a copy of the current path, with that
                     // parent prepended; the first parent extends the current path in place.
                     for (int parentLinkForFindIndex = 1; parentLinkForFindIndex < parentForFindNode.Count; ++parentLinkForFindIndex)
