@@ -57,7 +57,7 @@ namespace Welletec.Vertical.Core.Loodsman
                 // last "Specifica" link is then treated as one more changed parent link.
                 if (changedParents != null && changedParents.Count > 1)
                 {
-                    var parentsLinks = changedParents.Select(item => item.LastOrDefault()).Where(item => item != null && item.ObjectsTypesLink.LinkType.Name == "Specifica").Distinct().ToList();
+                    var parentsLinks = changedParents.Select(item => item.LastOrDefault()).Where(item => item != null && item.ObjectsTypesLink.LinkType.Name == "Specifica" && item.Id != info.Item2.Id).Distinct().ToList();
                     if (parentsLinks != null)
                     {
                         changedLinks.AddRange(parentsLinks);
@@ -115,9 +115,9 @@ namespace Welletec.Vertical.Core.Loodsman
                             {
                                 var res = await RestoreExcludedObjectIfParentExclude(prototypeTechnology!, variativeTechnology, link, checkout, cancellationToken);
 
-                                linkByVariant = res;
+                                linkByVariant = res ?? linkByVariant;
 
-                                if (linkByVariant != null) continue;
+                                if (res != null) continue;
                             }
 
                             var changedParent = await FindActualChangedNotExternalObjectByOriginalObject(changedLink.Object1, variativeTechnology, cancellationToken);
@@ -205,11 +205,11 @@ namespace Welletec.Vertical.Core.Loodsman
 
             foreach (var changedLink in changedLinks)
             {
-                // The old parent link is deleted first and its change variants are then read by id
-                // and moved onto the copy.
-                await _Repository.Objects.Delete(changedLink, true, cancellationToken);
-
+                // The change variants of the old parent link are read by id first, then the link
+                // is deleted and the variants are moved onto the copy.
                 var changeVariantsOfCopiedParent = await _Repository.LoodsmanClient.ObjectConfiguration.GetVariantsForLinkAsync(changedLink.Id, cancellationToken);
+
+                await _Repository.Objects.Delete(changedLink, true, cancellationToken);
 
                 foreach (var ch in changeVariantsOfCopiedParent.Select(item => item.VarianId))
                 {
