@@ -110,7 +110,8 @@ namespace Welletec.Vertical.Loodsman
         public async Task<ICollection<Welletec.Vertical.Loodsman.DataModels.GetObjectsForChangeGroupOutputDto>> GetObjectsForChangeGroupAsync(int changeGroupId, CancellationToken cancellationToken)
         {
             var url_ = new System.Text.StringBuilder();
-            url_.Append(UrlHelpers.Concat(BaseUrl, "get-objects-for-change-group"));
+            url_.Append(UrlHelpers.Concat(BaseUrl, "get-objects-for-change-group?"));
+            url_.Append(Uri.EscapeDataString("changeGroupId") + "=").Append(Uri.EscapeDataString(ConvertToString(changeGroupId, System.Globalization.CultureInfo.InvariantCulture)));
             return await HttpGetAsync<ICollection<Welletec.Vertical.Loodsman.DataModels.GetObjectsForChangeGroupOutputDto>>(url_.ToString(), cancellationToken);
         }
 
@@ -131,7 +132,7 @@ namespace Welletec.Vertical.Loodsman
 
         public async Task DropChangeGroupForObjAsync(Welletec.Vertical.Loodsman.DataModels.DropChangeGroupForObjInputDto body, CancellationToken cancellationToken)
         {
-            await HttpDeleteAsync(UrlHelpers.Concat(BaseUrl, "del-config-variant"), body, cancellationToken);
+            await HttpDeleteAsync(UrlHelpers.Concat(BaseUrl, "drop-change-group-for-obj"), body, cancellationToken);
         }
 
         public Task<ICollection<Welletec.Vertical.Loodsman.GetVariantsForLinkOutputDto>> GetVariantsForLinkAsync(int linkId)
