@@ -24,7 +24,7 @@ internal class ReplacementsManager
     public async Task<string[]> AddChildrenReplacementsInfo(ITechObject dataSource, CancellationToken cancellationToken)
     {
         HashSet<int> ignoredGroups = new HashSet<int>(0);
-        Dictionary<int, List<int>> versionsByGroups = new Dictionary<int, List<int>>(0);
+        Dictionary<int, List<(int, int)>> versionsByGroups = new Dictionary<int, List<(int, int)>>(0);
 
         IReadOnlyCollection<TechObjectVariantInfoDto> variants = await _ObjectsConfigurations.GetChangeVariants(dataSource, cancellationToken);
         if (variants.Count == 0)
@@ -46,23 +46,22 @@ internal class ReplacementsManager
             // whole: its name is reported and its entries added so far are withdrawn.
             if (_Variants.TryAdd((variant.VersionId, variant.LinkId), variant))
             {
-                if (!versionsByGroups.TryGetValue(variant.ChangeGroupId, out List<int>? versions))
+                if (!versionsByGroups.TryGetValue(variant.ChangeGroupId, out List<(int, int)>? versions))
                 {
-                    versionsByGroups[variant.ChangeGroupId] = versions = new List<int>();
+                    versionsByGroups[variant.ChangeGroupId] = versions = new List<(int, int)>();
                 }
 
-                versions.Add(variant.VersionId);
+                versions.Add((variant.VersionId, variant.LinkId));
                 continue;
             }
 
-            TechObjectVariantInfoDto addedVariant = _Variants[(variant.VersionId, variant.LinkId)];
-            ignoredGroupNames.Add(addedVariant.GroupChangeName);
+            ignoredGroupNames.Add(variant.GroupChangeName);
             ignoredGroups.Add(variant.ChangeGroupId);
-            if (versionsByGroups.TryGetValue(variant.ChangeGroupId, out List<int>? versions1))
+            if (versionsByGroups.TryGetValue(variant.ChangeGroupId, out List<(int, int)>? versions1))
             {
-                foreach (int version in versions1)
+                foreach ((int, int) key in versions1)
                 {
-                    _Variants.TryRemove((version, variant.LinkId), out _);
+                    _Variants.TryRemove(key, out _);
                 }
 
                 versionsByGroups.Remove(variant.ChangeGroupId);
