@@ -48,8 +48,9 @@ namespace Welletec.Vertical.Reports.Builder
 
         public Task ClearValue(CancellationToken cancellationToken)
         {
-            // Only the value is cleared; the display text keeps its previous content.
+            // Clears the value and the display text.
             _ComplexValue.Clear();
+            _DisplayValue = string.Empty;
 
             return Task.CompletedTask;
         }
