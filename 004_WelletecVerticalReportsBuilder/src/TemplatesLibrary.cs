@@ -6,6 +6,7 @@ namespace Welletec.Vertical.Reports.Builder;
 internal class TemplatesLibrary
 {
 	private readonly ITechReportTemplatesRepository _TemplatesRepository;
+	private static readonly AsyncLocal<HashSet<object>?> _MergeChain = new();
 
 
 	public TemplatesLibrary(ITechReportTemplatesRepository templatesRepository)
@@ -78,6 +79,11 @@ internal class TemplatesLibrary
 	}
 	private async Task<Document?> GetMergedDocument(ITechReportTemplatesRepositoryEntry entry, CancellationToken cancellationToken)
 	{
+		var chain = _MergeChain.Value ??= new HashSet<object>();
+		if (!chain.Add(entry.Id))
+		{
+			return null;
+		}
 		try
 		{
 			var data = await _TemplatesRepository.GetDocument(entry.Id, cancellationToken);
@@ -107,7 +113,7 @@ internal class TemplatesLibrary
 					continue;
 				}
 				// Recursion resolves the base report's own base pages first, so inheritance chains
-				// merge fully; a cycle of base reports has no guard here.
+				// merge fully; a base report already being merged in this chain yields no document.
 				var baseDocument = await GetMergedDocument(baseEntry, cancellationToken);
 				// A missing base document or an out-of-range page index leaves the page as it is,
 				// without its inherited elements.
@@ -141,6 +147,10 @@ internal class TemplatesLibrary
 		{
 			var templateName = string.IsNullOrEmpty(entry.Name) ? entry.Key.ToString("N") : $"{entry.Name} ({entry.Key:N})";
 			throw new InvalidOperationException(string.Format(Resources.FailedToLoadReportTemplateDocument, templateName), e);
+		}
+		finally
+		{
+			chain.Remove(entry.Id);
 		}
 	}
 }
