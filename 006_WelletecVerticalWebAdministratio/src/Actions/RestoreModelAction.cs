@@ -156,7 +156,7 @@ internal class RestoreModelAction : ActionBase, ITechModelSavedNotifier
                 !string.IsNullOrEmpty(loosmanProduct?.Database?.Configuration))
             {
                 await AddModelAsync(profile, loosmanProduct.Database.Configuration,
-                    installedTechModel, cancellationToken);
+                    installedTechModel, CancellationToken.None);
             }
             // The original exception is kept as the inner exception; the step state and message
             // are already recorded above for display.
