@@ -76,7 +76,8 @@ namespace Welletec.Vertical.Web.Administration.Actions
                 return;
             _CancellationTokenSource.Cancel();
             Steps.Clear();
-            _Task.Dispose();
+            if (_Task.IsCompleted)
+                _Task.Dispose();
             Dispose();
         }
         /// <inheritdoc/>
