@@ -110,7 +110,7 @@ namespace Welletec.Vertical.Web.Administration.Actions
                 // Unlike the presentation models action, this catch does not rethrow: the error is
                 // recorded in the step and the action itself completes.
                 if (checkout is not null)
-                    await checkout.RejectChanges(cancellationToken);
+                    await checkout.RejectChanges(CancellationToken.None);
                 currentStep.State = TechProcessState.Error;
                 currentStep.Result = GetExceptionMessage(ex);
             }
