@@ -41,7 +41,7 @@ namespace Welletec.Vertical.Web.Administration
                     diff.DirectLinksMarkersDiff = secondModel.ObjectsTypesLinks.Where(link => link.ObjectType1.Id == item.Id && link.Direction == TechObjectsTypesLinkDirection.Forward && link.Markers.Any()).ToDictionary(link => link, link => link.Markers.Select(mark => mark.Type.Name).ToList());
                     // Reverse links are listed only when their decoration differs from the
                     // defaults: italic, bold, an icon, or a non-empty foreground.
-                    diff.ReverseLinksDecorationsDiff = secondModel.ObjectsTypesLinks.Where(link => link.ObjectType1.Id == item.Id && link.Direction == TechObjectsTypesLinkDirection.Reverse && (link.Decoration.IsItalic || link.Decoration.IsBold || link.Decoration.Icon != null || !string.IsNullOrEmpty(link.Decoration.Foreground))).ToList();
+                    diff.ReverseLinksDecorationsDiff = secondModel.ObjectsTypesLinks.Where(link => link.ObjectType2.Id == item.Id && link.Direction == TechObjectsTypesLinkDirection.Reverse && (link.Decoration.IsItalic || link.Decoration.IsBold || link.Decoration.Icon != null || !string.IsNullOrEmpty(link.Decoration.Foreground))).ToList();
                     diff.FunctionsDiff = item.Functions.Select(function => function.Name).ToList();
                     // For an added type, an empty ToString body counts as "similar", so only a
                     // body that has content is flagged.
