@@ -859,7 +859,7 @@ internal class ConfigurationController : ControllerBase
 
     /// <summary>
     /// Entries are sorted by node name, which WriteRecentTechnologies sets to "0", "1", "2" and so
-    /// on. The ordering is ordinal on strings, so with ten or more items "10" sorts before "2".
+    /// on. Names are compared as numbers, so "2" sorts before "10".
     /// Only DisplayName is required; Location and Thumbnail default to empty, IsPinned to false and
     /// CustomData to an empty dictionary.
     /// </summary>
@@ -871,7 +871,7 @@ internal class ConfigurationController : ControllerBase
         {
             return result;
         }
-        var elementsOrdered = elements.OrderBy(item => item.Name);
+        var elementsOrdered = elements.OrderBy(item => int.TryParse(item.Name, out var index) ? index : int.MaxValue).ThenBy(item => item.Name);
 
         foreach (var element in elementsOrdered)
         {

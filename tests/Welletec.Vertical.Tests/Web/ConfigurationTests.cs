@@ -94,6 +94,13 @@ public class ConfigurationTests(ModelServer fixture)
         Assert.Equal("{\"zoom\":2}", read["parameters"].ToString());
         Assert.Equal(name, read["treeConfigurations"][0]["name"].ToString());
 
+        // Eleven recent technologies come back in the order they were written.
+        string[] recent = Enumerable.Range(0, 11).Select(index => $"{name}-{index}").ToArray();
+        user["recentTechnologies"] = new JsonArray(recent.Select(item => (JsonNode)new JsonObject { ["displayName"] = item, ["location"] = "/a" }).ToArray());
+        Assert.Equal(HttpStatusCode.NoContent, (await ivanov.PostAsync("/api/configuration/user/settings/update", Text(user))).StatusCode);
+        read = JsonNode.Parse(await (await ivanov.PostAsJsonAsync("/api/configuration/user/settings/get-all", new { })).Content.ReadAsStringAsync());
+        Assert.Equal(recent, read["recentTechnologies"].AsArray().Select(item => item["displayName"].ToString()));
+
         (await ivanov.PostAsJsonAsync("/api/configuration/user/presentation-models/update", new[] { Model(name + "-a", "[106]"), Model(name + "-b", "[107]") })).EnsureSuccessStatusCode();
         JsonArray models = JsonNode.Parse(await (await ivanov.PostAsJsonAsync("/api/configuration/user/presentation-models/get-all", new { })).Content.ReadAsStringAsync()).AsArray();
         Assert.Equal([name + "-a", name + "-b"], models.Select(model => model["name"].ToString()));
