@@ -157,6 +157,12 @@ internal class DocumentationTemplatesController : ControllerBase
       }
       catch (LoodsmanClientException)
       {
+         if (checkout is not null)
+         {
+            // Rollback this retrieval
+            await checkout.RejectChanges(cancellationToken);
+         }
+
          throw;
       }
       catch (Exception ex)
@@ -497,6 +503,9 @@ internal class DocumentationTemplatesController : ControllerBase
 
          if (attribute is null)
          {
+            // Rollback this retrieval
+            await checkout.RejectChanges(cancellationToken);
+
             return Problem(Resources.ObjectAttributeNotFound, statusCode: 404);
          }
 
