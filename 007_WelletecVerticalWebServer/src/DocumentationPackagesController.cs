@@ -112,7 +112,7 @@ namespace Welletec.Vertical.Web.Server
             var targetRules = packageParameters.DocumentsPackageDefaultParameters.Where(rule =>
             {
                 var targetTemplatedType = technologyType == TechTemplatedType.ParametricTechTemplate;
-                return targetTemplatedType == rule.IsTemplate && rule.TechonlogyTypes.Any(technologyTypeName => technology.IsInstanceOf(technologyTypeName));
+                return targetTemplatedType == rule.IsTemplate && (rule.TechonlogyTypes.Count == 0 || rule.TechonlogyTypes.Any(technologyTypeName => technology.IsInstanceOf(technologyTypeName)));
             }).ToList();
             if (!targetRules.Any()) { return Ok(new TechDocumentsPackageParametersExDto() { CombineOperationalDocuments = technologyType == TechTemplatedType.OperationalTechTemplate }); }
 
@@ -464,6 +464,7 @@ namespace Welletec.Vertical.Web.Server
                             using (var memoryStream = new MemoryStream((int)zipEntry.Length))
                             {
                                 await zipEntryStream.CopyToAsync(memoryStream);
+                                memoryStream.Position = 0;
 
                                 try
                                 {

@@ -72,11 +72,12 @@ public class DocumentationPackagesTests(ModelServer fixture)
         int technology = await plm.Object("Технология", "TP");
         try
         {
-            // A rule that names no type and a rule for templates never apply to a plain technology.
-            await WriteDocumentationParameters("""[{"techonlogyTypes":[],"parameters":{"generatePackage":true}},{"isTemplate":true,"techonlogyTypes":["Технология"],"parameters":{"generatePackage":true}}]""");
-            var (status, none) = await Post(user, "get-default-parameters", technology);
-            Assert.Equal((200, false), (status, none.GetProperty("generatePackage").GetBoolean()));
-            Assert.Empty(none.GetProperty("templates").EnumerateArray());
+            // A rule that names no type applies to every technology; a rule for templates never applies to a plain technology.
+            await WriteDocumentationParameters("""[{"techonlogyTypes":[],"parameters":{"generatePackage":true}},{"isTemplate":true,"techonlogyTypes":["Технология"],"parameters":{"endToEndNumberingStart":5}}]""");
+            var (status, forAll) = await Post(user, "get-default-parameters", technology);
+            Assert.Equal((200, true), (status, forAll.GetProperty("generatePackage").GetBoolean()));
+            Assert.NotEqual(5, forAll.GetProperty("endToEndNumberingStart").GetInt32());
+            Assert.Empty(forAll.GetProperty("templates").EnumerateArray());
 
             await WriteDocumentationParameters("""[{"techonlogyTypes":["Объект"],"parameters":{"endToEndNumberingStart":1}},{"techonlogyTypes":["Технология"],"parameters":{"endToEndNumberingStart":2}}]""");
             Assert.Equal(2, (await Post(user, "get-default-parameters", technology)).Json.GetProperty("endToEndNumberingStart").GetInt32());
