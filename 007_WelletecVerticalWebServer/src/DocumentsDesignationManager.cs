@@ -16,8 +16,8 @@ namespace Welletec.Vertical.Web.Server {
 		private readonly ReportBuilderManager _ReportBuilderManager;
 
 		/// <summary>
-		/// Plain Dictionary without locking; concurrent calls from request threads are not
-		/// synchronized here.
+		/// Plain Dictionary; access from concurrent request threads is synchronized by locking
+		/// on the dictionary itself.
 		/// </summary>
 		private readonly Dictionary<Guid, DocumentsDesignationSession> _Sessions;
 
@@ -47,7 +47,8 @@ namespace Welletec.Vertical.Web.Server {
 				throw new InvalidOperationException(Resources.DocumentsDesignationSessionNotStarted);
 			// The session is registered before Start, so GetSessionState and StopSession can find
 			// it while it starts; a duplicate id would make Add throw before Start runs.
-			_Sessions.Add(session.SessionId, session);
+			lock (_Sessions)
+				_Sessions.Add(session.SessionId, session);
 			session.Start();
 			return session;
 		}
@@ -58,13 +59,16 @@ namespace Welletec.Vertical.Web.Server {
 		/// <param name="sessionId">Идентификатор сессии</param>
 		public void StopSession(Guid sessionId) {
 			// An unknown id, or one already stopped and removed, is ignored without error.
-			_Sessions.TryGetValue(sessionId, out DocumentsDesignationSession session);
+			DocumentsDesignationSession session;
+			lock (_Sessions)
+				_Sessions.TryGetValue(sessionId, out session);
 			if (session == null)
 				return;
 			// Stop runs before removal, so the session stays reachable until it has stopped; if
 			// Stop throws, the entry remains.
 			session.Stop();
-			_Sessions.Remove(sessionId);
+			lock (_Sessions)
+				_Sessions.Remove(sessionId);
 		}
 
 		/// <summary>
@@ -73,7 +77,10 @@ namespace Welletec.Vertical.Web.Server {
 		/// <param name="sessionId">Идентификатор сессии</param>
 		/// <returns>Состояние процесса</returns>
 		public TechProcessDto GetSessionState(Guid sessionId) {
-			if (_Sessions.TryGetValue(sessionId, out var session))
+			DocumentsDesignationSession session;
+			lock (_Sessions)
+				_Sessions.TryGetValue(sessionId, out session);
+			if (session != null)
 				return session.GetState();
 			// Null means no session with this id is held, either never started or already stopped.
 			return null;
