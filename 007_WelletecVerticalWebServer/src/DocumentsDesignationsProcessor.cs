@@ -144,10 +144,10 @@ namespace Welletec.Vertical.Web.Server
                 {
                     var mainTechnology = mainObjects.FirstOrDefault(pair => pair.mainObject.Id == document.MainObjectVersionId);
 
-                    var technologyName = await mainTechnology.technology.ToStringAsync();
+                    var technologyName = mainTechnology.technology != null ? await mainTechnology.technology.ToStringAsync() : string.Empty;
                     if (string.IsNullOrEmpty(technologyName))
                     {
-                        technologyName = mainTechnology.technology.Name;
+                        technologyName = mainTechnology.technology?.Name ?? string.Empty;
                     }
 
                     designation = new TechDocumentDesignationDto()
@@ -504,10 +504,10 @@ namespace Welletec.Vertical.Web.Server
                 {
                     var mainTechnology = mainObjects.FirstOrDefault(pair => pair.mainObject.Id == document.MainObjectVersionId);
 
-                    var technologyName = await mainTechnology.technology.ToStringAsync();
+                    var technologyName = mainTechnology.technology != null ? await mainTechnology.technology.ToStringAsync() : string.Empty;
                     if (string.IsNullOrEmpty(technologyName))
                     {
-                        technologyName = mainTechnology.technology.Name;
+                        technologyName = mainTechnology.technology?.Name ?? string.Empty;
                     }
 
                     designation = new TechDocumentDesignationDto()
@@ -820,9 +820,21 @@ namespace Welletec.Vertical.Web.Server
             if (ex is LoodsmanClientException clientException)
             {
                 string response = clientException.Response;
-                // Parse throws on a response that is not JSON, and that exception leaves this
-                // method.
-                var jsonDocument = JsonDocument.Parse(response);
+                // A response that is empty or not JSON is returned as raw text.
+                if (string.IsNullOrWhiteSpace(response))
+                {
+                    return ex.Message;
+                }
+
+                JsonDocument jsonDocument;
+                try
+                {
+                    jsonDocument = JsonDocument.Parse(response);
+                }
+                catch (JsonException)
+                {
+                    return response;
+                }
                 if (jsonDocument.RootElement.ValueKind == JsonValueKind.Object
                     && jsonDocument.RootElement.TryGetProperty("title", out JsonElement titleProperty))
                 {
