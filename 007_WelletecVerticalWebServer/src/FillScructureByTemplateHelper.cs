@@ -180,8 +180,8 @@ namespace Welletec.Vertical.Web.Server
         }
 
         /// <summary>
-        /// Accepts only a technology that is neither a template nor a variant, is not read-only and
-        /// is not yet linked to a template.
+        /// Accepts a technology, or a workshop inside one, that is neither a template nor a variant,
+        /// is not read-only and is not yet linked to a template.
         /// </summary>
         public async Task ValidateTargetRoot(ITechObject target, CancellationToken cancellationToken)
         {
@@ -190,7 +190,7 @@ namespace Welletec.Vertical.Web.Server
                 throw new ArgumentNullException(nameof(target));
             }
 
-            if (target.IsInstanceOf(_COMMON_TECHNOLOGY_TYPE))
+            if (target.IsInstanceOf(_COMMON_TECHNOLOGY_TYPE) || target.IsInstanceOf(_COMMON_WORKSHOP_TYPE))
             {
                 if (await target.Links.Any(_TEMPLATE_LINK_TYPE, TechObjectsTypesLinkDirection.Direct, cancellationToken))
                 {
