@@ -763,6 +763,7 @@ namespace Welletec.Vertical.Web.Server
                     // A move is done as copy then delete: the new link is created first, and its
                     // attribute values are copied from the old link.
                     newLink = await _Repository.ObjectsLinks.CreateCopy(oldLink, parentObj, movingObject, cancellationToken);
+                    var oldLinkDeleted = false;
                     try
                     {
                         if (attributes is not null)
@@ -773,6 +774,7 @@ namespace Welletec.Vertical.Web.Server
                         // The old link is deleted only after the attribute copy succeeds. If the
                         // copy fails, the catch removes the new link and the old one stays.
                         await _Repository.ObjectsLinks.DeleteById(oldLink.Id, cancellationToken);
+                        oldLinkDeleted = true;
                         if (targetLink != null && targetLink.ObjectsTypesLink.IsOrdered && newLink.ObjectsTypesLink.IsOrdered && newLink.Object1.Id == targetLink.Object1.Id)
                         {
                             await newLink.ChangeOrder(targetLink.Order, cancellationToken);
@@ -781,7 +783,10 @@ namespace Welletec.Vertical.Web.Server
                     catch (Exception ex)
                     {
                         // если во время создания мувинга произошел catch то удаляесяс созданная связь, чтобы она не осталась без источника, откат сессии не помогает т.к. произошел await
-                        await _Repository.ObjectsLinks.DeleteById(newLink.Id, cancellationToken);
+                        if (!oldLinkDeleted)
+                        {
+                            await _Repository.ObjectsLinks.DeleteById(newLink.Id, cancellationToken);
+                        }
                         // Returning here leaves earlier items in the loop already moved and skips
                         // all renumbering.
                         return Problem(ex.Message, statusCode: 422);
