@@ -379,25 +379,34 @@ namespace Welletec.Vertical.Web.Server
                 return BadRequest(Resources.ObjectNameMustNotBeEmpty);
             }
 
-            // The checkout is created and connected before the access check, so a denied request
-            // returns with that checkout still open.
-            var newCheckout = await _Repository.Checkouts.Create(cancellationToken);
-
-            await newCheckout.Connect(cancellationToken);
-
+            // The access check runs before the checkout is created and connected, so a denied
+            // request opens no checkout.
             if (!_Repository.Objects.CanCreate(type))
             {
                 return Problem(Resources.NoAccessToCreateObjectOfThisTypeInDefaultState);
             }
 
-            var standaloneObject = await _Repository.Objects.Create(type, data.Name, cancellationToken);
-            // Changes are applied before the DTO is built, and CheckoutId is cleared because the
-            // object is no longer inside a checkout.
-            await newCheckout.ApplyChanges(cancellationToken);
+            var newCheckout = await _Repository.Checkouts.Create(cancellationToken);
 
-            var result = standaloneObject.ToDto(); //возвращаю только после применения чекаута
-            result.CheckoutId = 0;
-            return Ok(result);
+            try
+            {
+                await newCheckout.Connect(cancellationToken);
+
+                var standaloneObject = await _Repository.Objects.Create(type, data.Name, cancellationToken);
+                // Changes are applied before the DTO is built, and CheckoutId is cleared because the
+                // object is no longer inside a checkout.
+                await newCheckout.ApplyChanges(cancellationToken);
+
+                var result = standaloneObject.ToDto(); //возвращаю только после применения чекаута
+                result.CheckoutId = 0;
+                return Ok(result);
+            }
+            catch
+            {
+                // A creation that fails leaves no checkout open.
+                await newCheckout.RejectChanges(cancellationToken);
+                throw;
+            }
         }
 
         [HttpPost("delete-multiple")]
@@ -450,10 +459,21 @@ namespace Welletec.Vertical.Web.Server
                 {
                     if (objData.ParentId == null)
                     {
-                        // DeleteStandaloneObject throws UnprocessableEntityException, which is not
-                        // caught here, so it aborts the whole batch and drops the results gathered
-                        // so far.
-                        results.Add(await DeleteStandaloneObject(obj, cancellationToken));
+                        // DeleteStandaloneObject throws UnprocessableEntityException, which is
+                        // turned into a per-item error so the rest of the batch carries on.
+                        try
+                        {
+                            results.Add(await DeleteStandaloneObject(obj, cancellationToken));
+                        }
+                        catch (UnprocessableEntityException exp)
+                        {
+                            results.Add(new DeleteObjectResponseDto
+                            {
+                                Object = obj.ToDto(),
+                                WasDelete = false,
+                                ErrorsMessages = new List<string>(capacity: 1) { exp.Message }
+                            });
+                        }
                     }
                     else
                     {

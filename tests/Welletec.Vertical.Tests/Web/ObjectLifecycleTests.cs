@@ -83,9 +83,15 @@ public class ObjectLifecycleTests(ModelServer fixture)
 
         Assert.Equal(404, (await Post(user, "/api/objects/create", new { typeId = 9999, name = Unique("X") })).Status);
         Assert.Equal(400, (await Post(user, "/api/objects/create", new { typeId = 103, name = "" })).Status);
+        int openCheckouts = (await Post(user, "/api/checkouts/get-all", new { })).Body.GetArrayLength();
         // The model grants the users' role creation only on Деталь, Сборочная единица and Технология.
         Answer refused = await Post(user, "/api/objects/create", new { typeId = 106, name = Unique("Op") });
         Assert.Contains("no right to create", refused.Body.GetProperty("detail").GetString());
+        string name = Unique("Part");
+        await Create(user, 103, name);
+        Assert.Equal(500, (await Post(user, "/api/objects/create", new { typeId = 103, name })).Status);
+        // Neither the refused nor the failed creation leaves a checkout open.
+        Assert.Equal(openCheckouts, (await Post(user, "/api/checkouts/get-all", new { })).Body.GetArrayLength());
     }
 
     [Fact]
@@ -141,5 +147,13 @@ public class ObjectLifecycleTests(ModelServer fixture)
         Assert.False((await Post(user, $"/api/objects/{part}/delete", new { })).Status is 200);
         Assert.Equal(200, (await Read(user, part)).Status);
         Assert.Equal(200, (await Read(user, assembly)).Status);
+
+        // In a batch, the linked object is refused on its own and the loose one is still deleted.
+        int loose = await Create(user, 103, Unique("Loose"));
+        int checkout = (await Post(user, "/api/checkouts/create", new { objectId = assembly, description = "batch" })).Body.GetProperty("id").GetInt32();
+        Answer batch = await Post(user, "/api/objects/delete-multiple", new object[] { new { objectId = part }, new { objectId = loose } }, checkoutId: checkout);
+        Assert.Equal(200, batch.Status);
+        Assert.Equal(new[] { false, true }, batch.Body.EnumerateArray().Select(item => item.GetProperty("wasDelete").GetBoolean()));
+        Assert.Equal(200, (await Read(user, part)).Status);
     }
 }
