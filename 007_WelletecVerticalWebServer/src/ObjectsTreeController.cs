@@ -600,9 +600,12 @@ namespace Welletec.Vertical.Web.Server
                 return [];
             }
 
-            // Change variants are read for the parent of the first link only. This assumes all
-            // links in the list share the same Object1.
-            var changeGroupsInfo = await _Repository.ObjectsConfigurations.GetChangeVariants(links[0].Link.Object1, cancellationToken);
+            // Change variants are read for each distinct parent of the links.
+            var changeGroupsInfo = new List<TechObjectVariantInfoDto>();
+            foreach (var parent in links.Select(item => item.Link.Object1).DistinctBy(item => item.Id))
+            {
+                changeGroupsInfo.AddRange(await _Repository.ObjectsConfigurations.GetChangeVariants(parent, cancellationToken));
+            }
 
             var columnsTypeValuesPairs = ConvertColumnsToTypeNamePairs(columns);
             var objects = new List<ITechObject>();
