@@ -13,6 +13,7 @@ internal class ReportBuilderManager : BackgroundService
 
     private readonly TechReportBuilderSessionRepository _ReportBuilderSessionRepository;
     private readonly Dictionary<Guid, ReportBuilderSession> _Sessions;
+    private readonly object _SessionsLock = new object();
 
     public ReportBuilderManager(DailyPeriodicTimer timer, ILogger<ReportBuilderManager> logger)
     {
@@ -28,7 +29,8 @@ internal class ReportBuilderManager : BackgroundService
         var session = new ReportBuilderSession(sessionId, inputData, _ReportBuilderSessionRepository);
         // A duplicate id makes Add throw before Start, so the second session is never started or
         // registered.
-        _Sessions.Add(sessionId, session);
+        lock (_SessionsLock)
+            _Sessions.Add(sessionId, session);
 
         session.Start();
 
@@ -37,18 +39,22 @@ internal class ReportBuilderManager : BackgroundService
 
     public void StopSession(Guid sessionId)
     {
-        _Sessions.TryGetValue(sessionId, out var session);
+        lock (_SessionsLock)
+        {
+            _Sessions.TryGetValue(sessionId, out var session);
 
-        // An unknown id is ignored, so stopping the same session twice is harmless.
-        if (session == null)
-            return;
+            // An unknown id is ignored, so stopping the same session twice is harmless.
+            if (session == null)
+                return;
 
-        session.Stop();
-        _Sessions.Remove(sessionId);
+            session.Stop();
+            _Sessions.Remove(sessionId);
+        }
     }
 
     public TechProcessDto? GetSessionState(Guid sessionId)
     {
+        lock (_SessionsLock)
         if (_Sessions.TryGetValue(sessionId, out var session))
         {
             return session.GetState();
@@ -59,6 +65,7 @@ internal class ReportBuilderManager : BackgroundService
 
     public ReportBuilderSession? GetSession(Guid sessionId)
     {
+        lock (_SessionsLock)
         if (_Sessions.TryGetValue(sessionId, out var session))
         {
             return session;
@@ -75,19 +82,22 @@ internal class ReportBuilderManager : BackgroundService
 
             try
             {
-                var removeSessionIds = _Sessions.Where((item) =>
+                lock (_SessionsLock)
                 {
-                    // Sessions started more than one day before now are removed; for example, at
-                    // 10:00 the cutoff is 10:00 the previous day.
-                    return item.Value.DateStart < DateTime.Now.AddDays(-1);
-                }).Select(item =>
-                {
-                    return item.Key;
-                });
+                    var removeSessionIds = _Sessions.Where((item) =>
+                    {
+                        // Sessions started more than one day before now are removed; for example, at
+                        // 10:00 the cutoff is 10:00 the previous day.
+                        return item.Value.DateStart < DateTime.Now.AddDays(-1);
+                    }).Select(item =>
+                    {
+                        return item.Key;
+                    }).ToList();
 
-                foreach (var removeSessionId in removeSessionIds)
-                {
-                    StopSession(removeSessionId);
+                    foreach (var removeSessionId in removeSessionIds)
+                    {
+                        StopSession(removeSessionId);
+                    }
                 }
             }
             catch (Exception ex)
