@@ -39,6 +39,11 @@ namespace Welletec.Vertical.Web.Server
         private readonly List<LogEntryDto> _TaskLogEntries = new();
 
         /// <summary>
+        /// Признак остановки сборки через Stop
+        /// </summary>
+        private volatile bool _Stopped = false;
+
+        /// <summary>
         /// Конструктор класса <see cref="ReportBuilderSession"/>
         /// </summary>
         /// <param name="sessionId"> Идентификатор сессии </param>
@@ -96,8 +101,9 @@ namespace Welletec.Vertical.Web.Server
                 Id = SessionId,
                 StateDescription = _TaskState.GetDisplayName(),
                 State = _TaskState,
-                LogEntries = _TaskLogEntries.ToList()
             };
+            lock (_TaskLogEntries)
+                result.LogEntries = _TaskLogEntries.ToList();
             return result;
         }
 
@@ -111,7 +117,9 @@ namespace Welletec.Vertical.Web.Server
             if (_TaskState == TechProcessState.InProgress)
                 return;
 
-            _TaskLogEntries.Clear();
+            lock (_TaskLogEntries)
+                _TaskLogEntries.Clear();
+            _Stopped = false;
             _TaskState = TechProcessState.InProgress;
 
             var repository = _ReportBuilderSessionRepository.GetSessionRepository(SessionId);
@@ -171,7 +179,8 @@ namespace Welletec.Vertical.Web.Server
                         {
                             var item = JsonSerializer.Deserialize<LogEntryDto>(e.Data);
                             if (item is not null)
-                                _TaskLogEntries.Add(item);
+                                lock (_TaskLogEntries)
+                                    _TaskLogEntries.Add(item);
                         }
                         catch { }
                     };
@@ -198,7 +207,10 @@ namespace Welletec.Vertical.Web.Server
                     {
                         // A non-negative exit code still ends as Faulted when the child logged any
                         // Error or Fatal entry.
-                        if (_TaskLogEntries.Any(item => item.Level is LogEntryLevel.Fatal or LogEntryLevel.Error))
+                        bool hasErrors;
+                        lock (_TaskLogEntries)
+                            hasErrors = _TaskLogEntries.Any(item => item.Level is LogEntryLevel.Fatal or LogEntryLevel.Error);
+                        if (hasErrors)
                             state = TechProcessState.Faulted;
                         else
                             state = TechProcessState.Complete;
@@ -212,12 +224,20 @@ namespace Welletec.Vertical.Web.Server
                 }
             }).ContinueWith((task) =>
             {
-                var (result, state) = task.Result;
+                var (result, state) = task.IsFaulted ? (Resources.FailedToBuildReport, TechProcessState.Faulted) : task.Result;
+
+                // A session stopped through Stop has already reported Faulted and cleared its log.
+                if (_Stopped)
+                {
+                    _TaskState = TechProcessState.Cancelled;
+                    return;
+                }
 
                 // Error output from the child, or the generic failure message, is added as one
                 // Error entry. An empty result adds nothing.
                 if (!String.IsNullOrEmpty(result))
                 {
+                    lock (_TaskLogEntries)
                     _TaskLogEntries.Add(new LogEntryDto
                     {
                         Level = LogEntryLevel.Error,
@@ -255,8 +275,10 @@ namespace Welletec.Vertical.Web.Server
 
             // Stop raises Faulted itself and clears the log, so a stopped session shows no
             // entries.
+            _Stopped = true;
             _Process.Kill();
-            _TaskLogEntries.Clear();
+            lock (_TaskLogEntries)
+                _TaskLogEntries.Clear();
             _ReportBuilderSessionRepository.DeleteSessionData(SessionId, default);
             Faulted?.Invoke(this, EventArgs.Empty);
 
