@@ -30,7 +30,7 @@ public class ReverseProxyMiddleware
             return;
         }
         // получаем uri конечного сервера
-        var targetUri = new Uri(_RedirectTo + remainingPath);
+        var targetUri = new Uri(_RedirectTo + remainingPath + context.Request.QueryString);
         using var targetRequestMessage = CreateTargetMessage(context, targetUri);
 
         // Reading headers first lets the status and headers be set before the body is copied.
@@ -73,11 +73,13 @@ public class ReverseProxyMiddleware
             requestMessage.Content=new StreamContent (context.Request.Body);  
         }
 
-        // Headers go only onto the content, so bodiless requests forward no headers, and
-        // request-only headers are silently dropped by TryAddWithoutValidation.
+        // Headers go onto the request first; those that belong to the content go onto the content, if any.
         foreach (var header in context.Request.Headers)
         {
-            requestMessage.Content?.Headers.TryAddWithoutValidation(header.Key, header.Value.ToArray());
+            if (!requestMessage.Headers.TryAddWithoutValidation(header.Key, header.Value.ToArray()))
+            {
+                requestMessage.Content?.Headers.TryAddWithoutValidation(header.Key, header.Value.ToArray());
+            }
         }
     }
 
