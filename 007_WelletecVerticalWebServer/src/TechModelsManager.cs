@@ -51,7 +51,7 @@ namespace Welletec.Vertical.Web.Server
 
 		/// <summary>
 		/// The model is built before saving, so invalid data fails before anything is written; the
-		/// cache is updated even if SaveAsync only logged a failure.
+		/// cache is updated only after SaveAsync succeeds.
 		/// </summary>
 		public async Task<ITechModel> AddAsync( string database, TechModelDto data, CancellationToken cancellationToken )
 		{
@@ -137,7 +137,7 @@ namespace Welletec.Vertical.Web.Server
 			if ( profile == null )
 			{
 				_Logger.LogError( "Не удалось открыть профиль продукта" );
-				return;
+				throw new InvalidOperationException( "Не удалось открыть профиль продукта" );
 			}
 
 			var profileParameterDto = new ProfileParameterDto
@@ -150,13 +150,14 @@ namespace Welletec.Vertical.Web.Server
 			try
 			{
 				// Ensures the Default binary parameter exists under <database>/Models before
-				// writing; write errors are logged, not thrown.
+				// writing; write errors are logged and rethrown.
 				var parameter = await profile.EnsureParameterAsync( new List<string> { databaseName, "Models" }, profileParameterDto, cancellationToken );
 				await parameter.SetValueAsync( TechModelBinarySerializer.Serialize( model ), cancellationToken );
 			}
 			catch ( Exception exception )
 			{
 				_Logger.LogError( exception, "Не удалось записать данные модели технологических данных в профиль" );
+				throw;
 			}
 		}
 	}
