@@ -10,6 +10,8 @@ internal class TechObjectsTreeBuilder
 {
 	private readonly ITechDataRepository _Repository;
 
+	private readonly HashSet<int> _BuildPathObjectIds = [];
+
 	#region Конструкторы
 
 	/// <summary>
@@ -224,7 +226,7 @@ internal class TechObjectsTreeBuilder
 	/// <param name="processedLinkIds">Словарь для уникальности узлов дерева</param>
 	private void BuildFullTreeRecursive(int objectId, Dictionary<int, List<ITechObjectsLink>> sourceLinks, List<TechObjectsTreeItemDto> children, List<TechObjectsFilterLink> result, HashSet<int> processedLinkIds)
 	{
-		if (!sourceLinks.TryGetValue(objectId, out var links))
+		if (!sourceLinks.TryGetValue(objectId, out var links) || !_BuildPathObjectIds.Add(objectId))
 		{
 			return;
 		}
@@ -252,10 +254,11 @@ internal class TechObjectsTreeBuilder
 				);
 
 			}
-			// No cycle guard exists here; processedLinkIds only removes duplicates from result, so
-			// cyclic links would recurse without end.
+			// processedLinkIds only removes duplicates from result; descent stops at objects that
+			// are already on the current path.
 			BuildFullTreeRecursive(link.Object2.Id, sourceLinks, treeItem.Items, result, processedLinkIds);
 		}
+		_BuildPathObjectIds.Remove(objectId);
 	}
 
 	/// <summary>

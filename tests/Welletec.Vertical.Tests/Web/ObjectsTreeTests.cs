@@ -67,6 +67,15 @@ public class ObjectsTreeTests(ModelServer fixture)
 
         Assert.Equal(plm.Name("TP"), Name(Assert.Single(full.GetProperty("items").EnumerateArray())));
         Assert.Empty(modelled.GetProperty("items").EnumerateArray());
+
+        // Links that lead back to an object already on the path end there.
+        int assembly = await plm.Object("Сборочная единица", "ASM"), unit = await plm.Object("Сборочная единица", "UNIT");
+        await plm.Link(assembly, unit, "Состоит из ...");
+        await plm.Link(unit, assembly, "Состоит из ...");
+        JsonElement cyclic = Assert.Single((await Read(user, "get-tree", new { columns = new[] { "0:KeyAttribute" }, rootObjectId = assembly })).GetProperty("items").EnumerateArray());
+        JsonElement back = Assert.Single(cyclic.GetProperty("items").EnumerateArray());
+        Assert.Equal((plm.Name("UNIT"), plm.Name("ASM")), (Name(cyclic), Name(back)));
+        Assert.Empty(back.GetProperty("items").EnumerateArray());
     }
 
     [Fact]
