@@ -91,7 +91,12 @@ namespace Welletec.Vertical.Web.Server
             // so it is necessary to dispose them when they are no longer needed,
             // because they can not be returned directly from current method
 #pragma warning disable CA2000 // Ликвидировать объекты перед потерей области
+            // Only an archive that this call created is deleted when writing it fails.
+            bool created = false;
+            try
+            {
             await using FileStream zipStream = File.Open(path, FileMode.Create);
+            created = true;
             // leaveOpen is true, so the archive writes its central directory on dispose while the
             // outer await-using stream is still open.
             using (ZipArchive zip = new ZipArchive(zipStream, ZipArchiveMode.Create, true))
@@ -109,6 +114,13 @@ namespace Welletec.Vertical.Web.Server
                     // Create-mode archive allows only one open entry at a time.
                     entryStream.Close();
                 }
+            }
+            }
+            catch
+            {
+                if (created)
+                    File.Delete(path);
+                throw;
             }
         }
 
