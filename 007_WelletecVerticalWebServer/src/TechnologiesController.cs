@@ -781,7 +781,7 @@ class TechnologiesController : ControllerBase
 
         if (string.IsNullOrEmpty(displayName) is false)
           dto.DisplayName = displayName;
-      }, cancellationToken).ContinueWith(_ => semaphore.Release()));
+      }, cancellationToken).ContinueWith(t => { semaphore.Release(); return t; }).Unwrap());
     }
 
     await Task.WhenAll(tasks);
