@@ -115,7 +115,7 @@ internal class TechObjectAttributesSource : ITechObjectAttributesSource
 
       var reversePropertyData = informationAboutTypeMode13.FirstOrDefault(item =>
                                   item.Id == attributeType.AttributeType.ExternalId &&
-                                  item.StateId == _Owner.State.ExternalId);
+                                  item.StateId == _Owner.State?.ExternalId);
 
       if (reversePropertyData == null)
       {

@@ -102,7 +102,7 @@ internal class TechObjectsLinkAttributesSource : ITechObjectsLinkAttributesSourc
                 // Access rules are looked up per attribute name and the current state of Object1;
                 // when no rule matches, editability falls back to Object1's own read-only flag and
                 // whether the attribute is bound.
-                var infoByState = infos.FirstOrDefault(item => item.AttributeName == attrType.AttributeType.Name && item.StateId == _Owner.Object1.State.ExternalId);
+                var infoByState = infos.FirstOrDefault(item => item.AttributeName == attrType.AttributeType.Name && item.StateId == _Owner.Object1.State?.ExternalId);
                 if (infoByState == null)
                 {
                     attribute.IsReadOnly = _Owner.Object1.IsReadOnly || attrType.Binding.Type == TechAttributeTypeBindingType.NotBound;

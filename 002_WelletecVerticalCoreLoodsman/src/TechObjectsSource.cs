@@ -1242,7 +1242,7 @@ internal class TechObjectsSource : ITechObjectsSource
 		List<Guid> rolesIds = _Repository.Context.UserInfo.Roles;
 		var permissions = typeStates.FirstOrDefault(typeState =>
 				typeState.ObjectType.Id == obj.Type.Id &&
-				typeState.StateType.Id == obj.State.Id &&
+				typeState.StateType.Id == obj.State?.Id &&
 				typeState.Permissions.Any(permission => rolesIds.Contains(permission.Key)))
 			?.Permissions.GetPermissions(rolesIds);
 		if (permissions == null)

@@ -59,7 +59,7 @@ namespace Welletec.Vertical.Web.Server
                 Version = item.Version,
                 IsReadOnly = item.IsReadOnly,
                 CheckoutId = item.CheckoutId,
-                StateId = item.State.Id,
+                StateId = item.State?.Id ?? 0,
                 TypeId = item.Type.Id,
                 ExternalId = item.ExternalId,
                 CreationAction = owners?.GetValueOrDefault(item.Id)?.CreationAction?.ToDto(),

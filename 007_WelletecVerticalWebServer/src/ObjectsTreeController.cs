@@ -949,7 +949,7 @@ namespace Welletec.Vertical.Web.Server
                 "Version" => obj.Version,
                 "LinkId" => link?.Id.ToString() ?? string.Empty,
                 "KeyAttribute" => obj.Name,
-                "State" => obj.State.Id.ToString(),
+                "State" => (obj.State?.Id ?? 0).ToString(),
                 "TemplatedState" => templatedState.ToString() ?? string.Empty,
                 "AssignedTechnologies" => string.Join(",", usesLinks
                    .Where(usesLink => usesLink.ObjectsTypesLink.LinkType.Name == _LINK_OPER_LINK_TYPE
