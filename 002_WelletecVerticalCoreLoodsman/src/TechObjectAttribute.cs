@@ -111,7 +111,7 @@ namespace Welletec.Vertical.Core.Loodsman
                         // Convert before it is sent. If FindUnit returns null, integerText becomes
                         // null, and AttrValue is then sent as an empty string rather than the
                         // unconverted number.
-                        integerText = u?.Convert(integerValue.Value, true).ToString();
+                        integerText = u?.Convert(integerValue.Value, true).ToString(CultureInfo.InvariantCulture);
                     }
 
                     stringValue = integerText;
