@@ -216,9 +216,7 @@ namespace Welletec
 				//polynom
 				paths.Add(Path.Combine(installPath, "Polynom\\Bin\\Client\\net8.0"));
 				paths.Add(Path.Combine(installPath, "Polynom\\Bin\\Client\\net8.0", System.Globalization.CultureInfo.CurrentUICulture.Name));
-				// This folder uses the three-letter language name, unlike the Commons folders,
-				// which use the two-letter one.
-				paths.Add(Path.Combine(installPath, "Polynom\\Bin\\Client\\net8.0", System.Globalization.CultureInfo.CurrentUICulture.ThreeLetterISOLanguageName));
+				paths.Add(Path.Combine(installPath, "Polynom\\Bin\\Client\\net8.0", System.Globalization.CultureInfo.CurrentUICulture.TwoLetterISOLanguageName));
 
 				//other
 				paths.Add(Path.Combine(installPath, "Vertical"));
