@@ -370,7 +370,7 @@ internal class TechObjectsSource : ITechObjectsSource
 					errorsDescr.Add(string.Format(Resources.FailedToCreateObjectCopy, description, error.error));
 				}
 			}, cancellationToken)
-			.ContinueWith(_ => semaphore.Release()));
+			.ContinueWith(t => { semaphore.Release(); return t; }).Unwrap());
 		}
 		await Task.WhenAll(tasks);
 

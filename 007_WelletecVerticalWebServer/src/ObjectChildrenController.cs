@@ -232,7 +232,7 @@ namespace Welletec.Vertical.Web.Server
                     }
                 })
                     // удаляем объект из списка семафоров, чтобы другие задачи могли выполняться
-                    .ContinueWith((task) => semaphore.Release()));
+                    .ContinueWith(task => { semaphore.Release(); return task; }).Unwrap());
             }
 
             // Every enrichment task must finish before sorting, since sorting and templated state

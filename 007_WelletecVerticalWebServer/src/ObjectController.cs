@@ -271,7 +271,7 @@ namespace Welletec.Vertical.Web.Server
                         result.SourceObject.DisplayName = stringValue;
                     dtos.Add(result);
                 }, cancellationToken)
-                .ContinueWith((_) => semaphore.Release()));
+                .ContinueWith(t => { semaphore.Release(); return t; }).Unwrap());
             }
             await Task.WhenAll(tasks);
 

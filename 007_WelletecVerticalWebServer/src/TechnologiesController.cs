@@ -279,7 +279,7 @@ class TechnologiesController : ControllerBase
         if (string.IsNullOrEmpty(singleDisplayName) is false)
           singleDto.DisplayName = singleDisplayName;
         AddDynamicStatus(single, singleDto);
-      }, cancellationToken).ContinueWith(_ => semaphore.Release()));
+      }, cancellationToken).ContinueWith(t => { semaphore.Release(); return t; }).Unwrap());
 
       // Variant DTOs are added in link order right away, and their display names and dynamic
       // statuses are filled in by the tasks before the response is sent.
@@ -620,7 +620,7 @@ class TechnologiesController : ControllerBase
         var displayName = await operation.ToStringAsync();
         if (!string.IsNullOrEmpty(displayName))
           dto.DisplayName = displayName;
-      }).ContinueWith(_ => semaphore.Release()));
+      }).ContinueWith(t => { semaphore.Release(); return t; }).Unwrap());
     }
     
     await Task.WhenAll(tasks);
