@@ -533,7 +533,15 @@ internal class TechObjectsSource : ITechObjectsSource
 		}
 		catch (LoodsmanClientException exp)
 		{
-			JsonElement doc = JsonDocument.Parse(exp.Response).RootElement;
+			JsonElement doc;
+			try
+			{
+				doc = JsonDocument.Parse(exp.Response).RootElement;
+			}
+			catch (JsonException)
+			{
+				throw new InvalidOperationException(exp.Response);
+			}
 			doc = doc.GetProperty("title");
 			throw new InvalidOperationException(doc.GetString() ?? exp.Response);
 		}

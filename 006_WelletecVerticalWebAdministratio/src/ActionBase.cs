@@ -408,11 +408,19 @@ namespace Welletec.Vertical.Web.Administration
                 return result;
 
             // For Loodsman client errors only the response body is used, and inner exceptions are
-            // not followed. A body that is not valid JSON makes Parse throw JsonException out of
-            // this method.
+            // not followed. A body that is not valid JSON is added as it is.
             if (exception is Welletec.Vertical.Loodsman.LoodsmanClientException loodsmanException)
             {
-                var jdoc = JsonDocument.Parse(loodsmanException.Response);
+                JsonDocument jdoc;
+                try
+                {
+                    jdoc = JsonDocument.Parse(loodsmanException.Response);
+                }
+                catch (JsonException)
+                {
+                    result.Add(loodsmanException.Response);
+                    return result;
+                }
                 // A JSON object contributes "detail" if present, else "title", else nothing. Any
                 // other JSON value is added as the raw body.
                 if (jdoc.RootElement.ValueKind == JsonValueKind.Object)

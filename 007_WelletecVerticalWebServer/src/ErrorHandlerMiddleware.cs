@@ -68,11 +68,18 @@ internal class ErrorHandlerMiddleware
                 // клиент Лоцмана. Нас интересет только тип ошибки
                 case LoodsmanClientException lcx:
                     statusCode = 500;
-                    // The Loodsman response body is expected to be JSON with a string "title"; if
-                    // it is not, parsing throws from inside this catch block.
-                    var logProblemObj = JsonDocument.Parse(lcx.Response).RootElement;
-                    logProblemObj = logProblemObj.GetProperty("title");
-                    message = logProblemObj.GetString() ?? lcx.Response;
+                    // The Loodsman response body is expected to be JSON with a string "title"; a
+                    // body that is not JSON is shown as it is.
+                    try
+                    {
+                        var logProblemObj = JsonDocument.Parse(lcx.Response).RootElement;
+                        logProblemObj = logProblemObj.GetProperty("title");
+                        message = logProblemObj.GetString() ?? lcx.Response;
+                    }
+                    catch (JsonException)
+                    {
+                        message = lcx.Response;
+                    }
 
                     break;
                 // в случае неверно переданных аргументов в вызове операции записываем ошибку 400

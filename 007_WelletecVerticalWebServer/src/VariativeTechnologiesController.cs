@@ -177,11 +177,18 @@ namespace Welletec.Vertical.Web.Server
                         {
                             // A Loodsman client error carries a JSON problem body; its "title" is
                             // shown in place of the exception text. When title is JSON null the
-                            // raw response is used. A body that is not JSON, or has no title,
-                            // throws out of this catch.
-                            var response = JsonDocument.Parse(loodsmanClientException.Response).RootElement;
-                            response = response.GetProperty("title");
-                            message = response.GetString() ?? loodsmanClientException.Response;
+                            // raw response is used, as it is for a body that is not JSON. A body
+                            // with no title throws out of this catch.
+                            try
+                            {
+                                var response = JsonDocument.Parse(loodsmanClientException.Response).RootElement;
+                                response = response.GetProperty("title");
+                                message = response.GetString() ?? loodsmanClientException.Response;
+                            }
+                            catch (JsonException)
+                            {
+                                message = loodsmanClientException.Response;
+                            }
                         }
 
                         result.ErrorsMessages.Add(message);
