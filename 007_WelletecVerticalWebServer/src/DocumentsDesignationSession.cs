@@ -174,7 +174,8 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 		{
 			this._CancellationTokenSource.Cancel();
 			this._CancellationTokenSource.Token.WaitHandle.WaitOne();
-			this._Task.Dispose();
+			if (this._Task.IsCompleted)
+				this._Task.Dispose();
 			this._TaskLogEntries.Clear();
 		}
 		this._TaskState = TechProcessState.Stopped;
