@@ -1,5 +1,5 @@
 // Stand-in for the strings class Welletec.Resources of the maker's outside base library (namespace Welletec): the messages
-// that parts 006 and 007 show.
+// that the administration actions and the server show.
 
 namespace Welletec;
 

@@ -6,7 +6,7 @@ using Microsoft.Extensions.Configuration;
 namespace Welletec.Vertical.Tests;
 
 /// <summary>
-/// The real server (part 007) with its own settings, pointed at a started stand-in.
+/// The real server with its own settings, pointed at a started stand-in.
 /// </summary>
 public sealed class Server(StandIn standIn, string serverIdentifier = "vertical-server") : WebApplicationFactory<Welletec.Vertical.Web.Server.Program>
 {

@@ -9,7 +9,7 @@ using Xunit;
 namespace Welletec.Vertical.Tests.Web;
 
 /// <summary>
-/// Documentation built by the report builder (part 004), which the server starts as a child process, on a
+/// Documentation built by the report builder, which the server starts as a child process, on a
 /// technology with operations and the route card template of the report builder settings; and the report builder program run by hand.
 /// </summary>
 [Collection(nameof(ModelServer))]

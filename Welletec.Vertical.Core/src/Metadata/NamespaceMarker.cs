@@ -1,7 +1,7 @@
 namespace Welletec.Vertical.Core.Metadata;
 
 /// <summary>
-/// Marks the namespace that part 006 imports (RestorePresentationModelsAction.cs) without using a type
+/// Marks the namespace that the administration actions import (RestorePresentationModelsAction.cs) without using a type
 /// of it. Has no members.
 /// </summary>
 public static class NamespaceMarker

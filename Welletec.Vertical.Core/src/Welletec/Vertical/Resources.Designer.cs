@@ -4,7 +4,7 @@ namespace Welletec.Vertical {
 
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
-    ///   The Core's messages; part 002 reads some of them as Vertical.Resources.
+    ///   The Core's messages; the data layer reads some of them as Vertical.Resources.
     /// </summary>
     public class Resources {
 

@@ -25,7 +25,7 @@ internal class Startup
     public void ConfigureServices(IServiceCollection services)
     {
         services.AddSingleton<IServerConfig>(_Configuration.Get<ServerConfig>() ?? new ServerConfig());
-        // The report builder (part 004), started as a child process, finds the common server in WELLETEC_CAS_URL.
+        // The report builder, started as a child process, finds the common server in WELLETEC_CAS_URL.
         Environment.SetEnvironmentVariable("WELLETEC_CAS_URL", _Configuration["commonServer:localAddress"]);
         services.AddHttpContextAccessor();
         services.AddMemoryCache();
