@@ -769,7 +769,7 @@ internal class TechObjectsSource : ITechObjectsSource
 			return true;
 		}
 		// Если нет разрешения на изменение
-		if (accessLevel < 2)
+		if (accessLevel < (int)TechFileAccessLevel.Edit)
 		{
 			return true;
 		}

@@ -467,7 +467,7 @@ namespace Welletec.Vertical.Core.Loodsman
                 return true;
             if (checkoutId > 0 && Repository.Context.CheckoutId != checkoutId)
                 return true;
-            if (accessLevel < 2)
+            if (accessLevel < (int)TechFileAccessLevel.Edit)
                 return true;
             return false;
         }
