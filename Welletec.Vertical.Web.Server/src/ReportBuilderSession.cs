@@ -238,13 +238,13 @@ namespace Welletec.Vertical.Web.Server
                 if (!String.IsNullOrEmpty(result))
                 {
                     lock (_TaskLogEntries)
-                    _TaskLogEntries.Add(new LogEntryDto
-                    {
-                        Level = LogEntryLevel.Error,
-                        Message = result,
-                        Description = String.Empty,
-                        Time = DateTime.Now
-                    });
+                        _TaskLogEntries.Add(new LogEntryDto
+                        {
+                            Level = LogEntryLevel.Error,
+                            Message = result,
+                            Description = String.Empty,
+                            Time = DateTime.Now
+                        });
                 }
 
                 // The state is set before the events are raised, so handlers that call GetState
