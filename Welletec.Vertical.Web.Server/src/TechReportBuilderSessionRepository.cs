@@ -95,26 +95,26 @@ namespace Welletec.Vertical.Web.Server
             bool created = false;
             try
             {
-            await using FileStream zipStream = File.Open(path, FileMode.Create);
-            created = true;
-            // leaveOpen is true, so the archive writes its central directory on dispose while the
-            // outer await-using stream is still open.
-            using (ZipArchive zip = new ZipArchive(zipStream, ZipArchiveMode.Create, true))
+                await using FileStream zipStream = File.Open(path, FileMode.Create);
+                created = true;
+                // leaveOpen is true, so the archive writes its central directory on dispose while the
+                // outer await-using stream is still open.
+                using (ZipArchive zip = new ZipArchive(zipStream, ZipArchiveMode.Create, true))
 #pragma warning restore CA2000 // Ликвидировать объекты перед потерей области
-            {
-                foreach (string fileName in reportsNames)
                 {
-                    ZipArchiveEntry reportEntry = zip.CreateEntry(fileName);
-                    Stream entryStream = reportEntry.Open();
+                    foreach (string fileName in reportsNames)
+                    {
+                        ZipArchiveEntry reportEntry = zip.CreateEntry(fileName);
+                        Stream entryStream = reportEntry.Open();
 #pragma warning disable CA2000 // Ликвидировать объекты перед потерей области
-                    await using FileStream reportStream = File.Open(GetSessionFilePath(directoryPath, fileName, nameof(reportsNames)), FileMode.Open, FileAccess.ReadWrite);
+                        await using FileStream reportStream = File.Open(GetSessionFilePath(directoryPath, fileName, nameof(reportsNames)), FileMode.Open, FileAccess.ReadWrite);
 #pragma warning restore CA2000 // Ликвидировать объекты перед потерей области
-                    await reportStream.CopyToAsync(entryStream, cancellationToken);
-                    // Each entry stream must be closed before the next CreateEntry, because a
-                    // Create-mode archive allows only one open entry at a time.
-                    entryStream.Close();
+                        await reportStream.CopyToAsync(entryStream, cancellationToken);
+                        // Each entry stream must be closed before the next CreateEntry, because a
+                        // Create-mode archive allows only one open entry at a time.
+                        entryStream.Close();
+                    }
                 }
-            }
             }
             catch
             {
