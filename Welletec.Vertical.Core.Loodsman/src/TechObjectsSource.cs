@@ -1009,9 +1009,8 @@ internal class TechObjectsSource : ITechObjectsSource
 		List<ITechObject> objectsList = links.Select(item => item.Object2).ToList();
 		if (!recursive)
 		{
-			// Without recursion, objects are deleted only if at least one of them may be deleted.
-			// Once that is true, the whole list goes to DeleteByIds, including objects that failed
-			// the permission check.
+			// Without recursion, only the objects that may be deleted go to DeleteByIds; the others
+			// are reported with the permission error.
 			HashSet<int> canDeleteObjectIds = links.Where(item => CanDelete(item.Object2)).Select(item => item.Object2.Id).ToHashSet();
 			if (!canDeleteObjectIds.Any())
 			{
@@ -1023,7 +1022,7 @@ internal class TechObjectsSource : ITechObjectsSource
 				}).ToList();
 			}
 
-			var objectsIds = objectsList.Select(item => item.Id).ToList();
+			var objectsIds = objectsList.Select(item => item.Id).Where(canDeleteObjectIds.Contains).ToList();
 
 			try
 			{
@@ -1035,11 +1034,13 @@ internal class TechObjectsSource : ITechObjectsSource
 				return objectsList.Select(item => ConvertToDto(item, new List<string>(1) { exp.Response }, false)).ToList();
 			}
 
-			return objectsList.Select(item => new TechObjectDeleteResultDto()
-			{
-				Object = item.ToDto(),
-				WasDelete = true
-			}).ToList();
+			return objectsList.Select(item => !canDeleteObjectIds.Contains(item.Id)
+				? ConvertToDto(item, new List<string> { Resources.UserDontHavePermissionToDeleteObjectInCurrentState }, false)
+				: new TechObjectDeleteResultDto()
+				{
+					Object = item.ToDto(),
+					WasDelete = true
+				}).ToList();
 		}
 
 		// Рекурсивное удаление
