@@ -1148,7 +1148,7 @@ internal class TechObjectsSource : ITechObjectsSource
 		{
 			return objects;
 		}
-		IReadOnlyList<ITechObjectsLink>? parentLinks = await obj.Links.GetAllByDirection(TechObjectsTypesLinkDirection.Both, cancellationToken);
+		IReadOnlyList<ITechObjectsLink>? parentLinks = await obj.Links.GetAllByDirection(TechObjectsTypesLinkDirection.Up, cancellationToken);
 		// Links that come from the given parent. When parentId is null, this matches only links
 		// whose Object1.Id is null, and any link from a real parent counts as another parent
 		// below.

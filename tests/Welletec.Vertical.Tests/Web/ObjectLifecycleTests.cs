@@ -74,6 +74,11 @@ public class ObjectLifecycleTests(ModelServer fixture)
         JsonElement alone = (await Post(user, $"/api/objects/{technology}/delete", new { }, checkoutId: checkout)).Body;
         Assert.True(alone.GetProperty("wasDelete").GetBoolean());
         Assert.Equal(404, (await Read(user, technology)).Status);
+        // An object's own children are no other parents: it is deleted together with them.
+        int unit = await Create(user, 104, Unique("Unit"));
+        int unitPart = (await Post(user, $"/api/objects/{unit}/children/create", new { typeId = 103, name = Unique("Part"), linkTypeId = 200 })).Body.GetProperty("objectId2").GetInt32();
+        Assert.True((await Post(user, $"/api/objects/{unit}/delete", new { }, checkoutId: checkout)).Body.GetProperty("wasDelete").GetBoolean());
+        Assert.Equal(404, (await Read(user, unitPart)).Status);
     }
 
     [Fact]
