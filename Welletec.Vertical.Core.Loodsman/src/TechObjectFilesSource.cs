@@ -133,15 +133,19 @@ namespace Welletec.Vertical.Core.Loodsman
             // them; only the modification time is set to the current local time.
             var name = file.Name;
             var createdDate = file.CreationDate;
+            // The old content is read before the delete, so that it can be put back if the upload fails.
+            var oldContent = await file.GetContent(cancellationToken);
+            var added = false;
             // На сервере есть ограничения, в sch.lua есть функции на переименование, перезапись файлов, но загрузка данных в тех. объект не доработана, сделано простое решение - удаляем и заново создаем.
             await DeleteByName(file.Name, cancellationToken);
 
-            // The delete above sits outside this try. If it succeeds and the add then fails, the
-            // file is gone and the caller gets FailedToReplaceFile, or FailedToAddFile when the
-            // read-back finds nothing.
+            // The delete above sits outside this try. If the add then fails, the old content is
+            // uploaded again and the caller gets FailedToReplaceFile; FailedToAddFile means the
+            // read-back found nothing.
             try
             {
                 await _Owner.Repository.LoodsmanClient.File.AddAsync(_Owner.Id, name, string.Empty, createdDate, DateTime.Now, content, cancellationToken);
+                added = true;
                 var result = await GetByName(name, cancellationToken);
                 if (result == null)
                     throw new TechDataRepositoryException(Resources.FailedToAddFile);
@@ -153,6 +157,8 @@ namespace Welletec.Vertical.Core.Loodsman
             }
             catch (Exception ex)
             {
+                if (!added)
+                    await _Owner.Repository.LoodsmanClient.File.AddAsync(_Owner.Id, name, string.Empty, createdDate, file.ModificationDate, oldContent, CancellationToken.None);
                 throw new TechDataRepositoryException(Resources.FailedToReplaceFile, ex);
             }
         }
