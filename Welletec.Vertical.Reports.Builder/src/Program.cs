@@ -25,8 +25,10 @@ public static class Program
 				throw new InvalidDataException(string.Format(Resources.CommandLineParameterNotSet, "--repositoryPath"));
 			if (!TryGetParameterValue("--serverIdentifier", out string serverIdentifier))
 				throw new InvalidDataException(string.Format(Resources.CommandLineParameterNotSet, "--serverIdentifier"));
-			if (!TryGetParameterValue("--accessToken", out string accessToken))
-				throw new InvalidDataException(string.Format(Resources.CommandLineParameterNotSet, "--accessToken"));
+			// The access token comes in the environment, not on the command line, which other users can read.
+			string accessToken = Environment.GetEnvironmentVariable("WELLETEC_ACCESS_TOKEN") ?? string.Empty;
+			if (string.IsNullOrEmpty(accessToken))
+				throw new InvalidDataException(string.Format(Resources.CommandLineParameterNotSet, "WELLETEC_ACCESS_TOKEN"));
 
 			CancellationToken cancellationToken = CancellationToken.None;
 			await Measurements.UnitsDirectory.InitializeAsync(cancellationToken);

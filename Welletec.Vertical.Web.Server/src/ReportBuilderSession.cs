@@ -130,7 +130,8 @@ namespace Welletec.Vertical.Web.Server
             Task.Run(async () =>
             {
                 // Context, presentation model and settings are written to the repository first.
-                // The child process receives only the repository path.
+                // The child process receives only the repository path, and the access token in its
+                // environment, where other users cannot read it.
                 await repository.AddReportBuilderContext(_ReportBuilderSessionInputData.ReportBuilderContext);
                 await repository.AddPresentationModel(_ReportBuilderSessionInputData.PresentationModel);
                 await repository.AddReportBuilderConfiguration(_ReportBuilderSessionInputData.Configuration);
@@ -138,7 +139,6 @@ namespace Welletec.Vertical.Web.Server
                 string[] commandLineItems =
                 {
                     "--serverIdentifier", $"{_ReportBuilderSessionInputData.ServerIdentifier}",
-                    "--accessToken", $"{_ReportBuilderSessionInputData.AccessToken}",
                     "--repositoryPath", $"{repository.RepositoryPath}"
                 };
                 
@@ -167,6 +167,7 @@ namespace Welletec.Vertical.Web.Server
                     // quoted by hand.
                     foreach (var commandLineItem in commandLineItems)
                         _Process.StartInfo.ArgumentList.Add(commandLineItem);
+                    _Process.StartInfo.Environment["WELLETEC_ACCESS_TOKEN"] = _ReportBuilderSessionInputData.AccessToken;
 
                     _Process.OutputDataReceived += (sender, e) =>
                     {

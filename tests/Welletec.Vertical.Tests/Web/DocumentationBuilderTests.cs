@@ -80,10 +80,13 @@ public class DocumentationBuilderTests(ModelServer fixture)
         }
 
         string token = (await fixture.Server.ClientFor("ivanov")).DefaultRequestHeaders.Authorization.Parameter;
-        (string missingOut, string missingError) = await Run("--serverIdentifier", "vertical-server", "--accessToken", token);
-        (string output, string error) = await Run("--repositoryPath", folder, "--serverIdentifier", "vertical-server", "--accessToken", token);
+        (string missingOut, string missingError) = await Run(token, "--serverIdentifier", "vertical-server");
+        (string noTokenOut, string noTokenError) = await Run("", "--repositoryPath", folder, "--serverIdentifier", "vertical-server");
+        (string output, string error) = await Run(token, "--repositoryPath", folder, "--serverIdentifier", "vertical-server");
 
         Assert.Equal(("", "Parameter --repositoryPath is not set or is set incorrectly."), (missingOut, missingError.Trim()));
+        // The access token is taken from the environment only.
+        Assert.Equal(("", "Parameter WELLETEC_ACCESS_TOKEN is not set or is set incorrectly."), (noTokenOut, noTokenError.Trim()));
         Assert.Equal("", error);
         Assert.All(output.Split('\n', StringSplitOptions.RemoveEmptyEntries), line => JsonDocument.Parse(line).RootElement.GetProperty("message"));
         JsonElement contents = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "table_of_contents.json"))).RootElement;
@@ -135,14 +138,16 @@ public class DocumentationBuilderTests(ModelServer fixture)
         user.PostAsJsonAsync($"/api/documentation/builder/sessions/{id}/{method}", body);
 
     /// <summary>
-    /// Runs the report builder from the test output, as the server does, with the common server the server's start names.
+    /// Runs the report builder from the test output, as the server does, with the common server the server's start names
+    /// and the access token in the environment.
     /// </summary>
-    private static async Task<(string Output, string Error)> Run(params string[] arguments)
+    private static async Task<(string Output, string Error)> Run(string token, params string[] arguments)
     {
         var start = new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, "Welletec.Vertical.Reports.Builder"), arguments)
         {
             RedirectStandardOutput = true, RedirectStandardError = true,
         };
+        start.Environment["WELLETEC_ACCESS_TOKEN"] = token;
         using Process process = Process.Start(start);
         Task<string> error = process.StandardError.ReadToEndAsync();
         string output = await process.StandardOutput.ReadToEndAsync();
