@@ -76,9 +76,10 @@ namespace Welletec.Vertical.Web.Server
             else
             {
                 List<TechVerificationResultDto> response = new();
-                // Only items that carry a link contribute ids here. Items without a link are
-                // loaded by object id inside the recursion.
-                var linksIds = model.Items.Where(item => item.Link != null).Select(LinkMapper.Map).Select(link => link.Id).ToList();
+                // Items that carry a link, at any depth of the tree, contribute ids here. Items
+                // without a link are loaded by object id inside the recursion.
+                IEnumerable<TechObjectsTreeItemDto> AllItems(IEnumerable<TechObjectsTreeItemDto> items) => items.SelectMany(item => AllItems(item.Items ?? new List<TechObjectsTreeItemDto>()).Prepend(item));
+                var linksIds = AllItems(model.Items).Where(item => item.Link != null).Select(LinkMapper.Map).Select(link => link.Id).ToList();
                 var links = await _Repository.ObjectsLinks.GetByIds(linksIds, cancellationToken);
                 foreach (var item in model.Items)
                 {

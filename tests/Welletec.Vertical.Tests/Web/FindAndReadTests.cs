@@ -42,6 +42,7 @@ public class FindAndReadTests(ModelServer fixture)
         JsonElement links = await Read(user, $"/api/objects/{assembly}/get-linked-objects", new { linksTypes = new[] { "Состоит из ...", "Документация" }, objectsTypes = new[] { "Деталь" } });
         JsonElement parents = await Read(user, $"/api/objects/{second}/get-parents", new { });
         JsonElement verified = await Read(user, $"/api/objects/{assembly}/verify", new { model = new { sourceObject = new { id = assembly }, items = new[] { new { sourceObject = new { id = first }, link = new { id = firstLink } }, new { sourceObject = new { id = second }, link = new { id = secondLink } } } } });
+        JsonElement nested = await Read(user, $"/api/objects/{assembly}/verify", new { model = new { sourceObject = new { id = assembly }, items = new[] { new { sourceObject = new { id = first }, link = new { id = firstLink }, items = new[] { new { sourceObject = new { id = second }, link = new { id = secondLink } } } } } } });
 
         JsonElement found = Assert.Single(byTypes.EnumerateArray(), item => item.GetProperty("id").GetInt32() == assembly);
         Assert.Equal("ivanov", found.GetProperty("creationAction").GetProperty("authorName").GetString());
@@ -57,6 +58,9 @@ public class FindAndReadTests(ModelServer fixture)
         JsonElement failed = Assert.Single(verified.EnumerateArray());
         Assert.Equal(second, failed.GetProperty("sourceObject").GetProperty("id").GetInt32());
         Assert.Equal("Не задан материал", Assert.Single(failed.GetProperty("messages").EnumerateArray()).GetProperty("text").GetString());
+        // A nested item's link is found too: the failing child is reported under its parent item.
+        JsonElement parent = Assert.Single(nested.EnumerateArray());
+        Assert.Equal((first, second), (parent.GetProperty("sourceObject").GetProperty("id").GetInt32(), Assert.Single(parent.GetProperty("items").EnumerateArray()).GetProperty("sourceObject").GetProperty("id").GetInt32()));
     }
 
     [Fact]
