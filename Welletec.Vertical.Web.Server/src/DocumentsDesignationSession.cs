@@ -94,6 +94,7 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 			throw new InvalidOperationException(Resources.DocumentsPackageExpected);
 		}
 		this.SessionId = sessionId;
+		this.DateStart = DateTime.Now;
 		this._CancellationTokenSource = new CancellationTokenSource();
 		// This must come after the null check, because it dereferences _Repository.
 		this._Repository.Model.Constants.FillConstantFieldsValues(this);
