@@ -174,7 +174,9 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 		if (this._Task != null)
 		{
 			this._CancellationTokenSource.Cancel();
-			this._CancellationTokenSource.Token.WaitHandle.WaitOne();
+			// The processing task is waited for, so it has ended before the log is cleared and the
+			// token source is disposed.
+			((IAsyncResult)this._Task).AsyncWaitHandle.WaitOne();
 			if (this._Task.IsCompleted)
 				this._Task.Dispose();
 			this._TaskLogEntries.Clear();
