@@ -1,7 +1,7 @@
 namespace Welletec.Vertical.Web.Server;
 
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -44,9 +44,10 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 	protected readonly ITechDataRepository _Repository;
 
 	/// <summary>
-	/// Журнал задачи
+	/// Журнал задачи. The background task adds to it while requests read it, so it is a
+	/// concurrent queue, whose enumeration reads a snapshot.
 	/// </summary>
-	protected readonly List<LogEntry> _TaskLogEntries = [];
+	protected readonly ConcurrentQueue<LogEntry> _TaskLogEntries = new();
 
 	/// <summary>
 	/// Состояние процесса
@@ -157,7 +158,7 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 		session.Faulted += this.OnBuilderSessionFaulted;
 		this._TaskLogEntries.Clear();
 		this._TaskState = TechProcessState.Running;
-		this._TaskLogEntries.Add(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Information, Resources.ReportBuilderStarted, string.Empty, LogEntryDisplayMethod.None));
+		this._TaskLogEntries.Enqueue(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Information, Resources.ReportBuilderStarted, string.Empty, LogEntryDisplayMethod.None));
 	}
 
 	/// <summary>
@@ -231,17 +232,17 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 				case DesignationSessionAction.AssignAndRegister:
 					foreach (var logEntry in await processor.GenerateDesignations(result, cancellationToken))
 					{
-						this._TaskLogEntries.Add(logEntry);
+						this._TaskLogEntries.Enqueue(logEntry);
 					}
 					foreach (var logEntry in await processor.RegisterDesignations(cancellationToken))
 					{
-						this._TaskLogEntries.Add(logEntry);
+						this._TaskLogEntries.Enqueue(logEntry);
 					}
 					break;
 				case DesignationSessionAction.UpdateDocumentsList:
 					foreach (var logEntry in await processor.UpdateDocumentsList(result, cancellationToken))
 					{
-						this._TaskLogEntries.Add(logEntry);
+						this._TaskLogEntries.Enqueue(logEntry);
 					}
 					break;
 				// This action registers designations without generating new ones: the documents
@@ -249,11 +250,11 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 				case DesignationSessionAction.RegisterDesignations:
 					foreach (var logEntry in await processor.UpdateDocumentsList(result, cancellationToken))
 					{
-						this._TaskLogEntries.Add(logEntry);
+						this._TaskLogEntries.Enqueue(logEntry);
 					}
 					foreach (var logEntry in await processor.RegisterDesignations(cancellationToken))
 					{
-						this._TaskLogEntries.Add(logEntry);
+						this._TaskLogEntries.Enqueue(logEntry);
 					}
 					break;
 				default:
@@ -265,7 +266,7 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 		{
 			// The original exception message is kept only in this entry. The rethrown exception
 			// carries just the generic resource text.
-			this._TaskLogEntries.Add(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Error, Resources.DesignationsProcessingFailed, exception.Message, LogEntryDisplayMethod.None));
+			this._TaskLogEntries.Enqueue(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Error, Resources.DesignationsProcessingFailed, exception.Message, LogEntryDisplayMethod.None));
 			throw new InvalidOperationException(Resources.DesignationsProcessingFailed);
 		}
 	}
@@ -286,8 +287,8 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 		// Unsubscribing first keeps a repeated Complete event from starting a second processing
 		// task.
 		this.UnSubscribeReportBuilderSession();
-		this._TaskLogEntries.Add(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Information, Resources.ReportBuilderSessionComplete, this._ReportBuilderManager.GetSessionState(this.SessionId)?.StateDescription ?? string.Empty, LogEntryDisplayMethod.None));
-		this._TaskLogEntries.Add(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Information, Resources.DesignationsProcessingStarted, string.Empty, LogEntryDisplayMethod.None));
+		this._TaskLogEntries.Enqueue(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Information, Resources.ReportBuilderSessionComplete, this._ReportBuilderManager.GetSessionState(this.SessionId)?.StateDescription ?? string.Empty, LogEntryDisplayMethod.None));
+		this._TaskLogEntries.Enqueue(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Information, Resources.DesignationsProcessingStarted, string.Empty, LogEntryDisplayMethod.None));
 		try
 		{
 			this._Task = Task.Run(async () =>
@@ -307,7 +308,7 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 				if (task.IsCompletedSuccessfully)
 				{
 					this._TaskState = TechProcessState.Completed;
-					this._TaskLogEntries.Add(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Information, Resources.DesignationsProcessingComplete, string.Empty, LogEntryDisplayMethod.None));
+					this._TaskLogEntries.Enqueue(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Information, Resources.DesignationsProcessingComplete, string.Empty, LogEntryDisplayMethod.None));
 				}
 				else if (task.IsFaulted || task.IsCanceled)
 				{
@@ -316,7 +317,7 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 					this._TaskState = task.IsFaulted || this._TaskLogEntries.Any(entry => entry.Level is LogEntryLevel.Error or LogEntryLevel.Critical) ? TechProcessState.CompleteWithErrors : TechProcessState.Stopped;
 					// A cancelled task has no exception, so the generic text is logged instead.
 					var message = task.Exception?.Message ?? Resources.DesignationsProcessingFailed;
-					this._TaskLogEntries.Add(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Error, message, string.Empty, LogEntryDisplayMethod.None));
+					this._TaskLogEntries.Enqueue(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Error, message, string.Empty, LogEntryDisplayMethod.None));
 				}
 			})
 			.ContinueWith((task) =>
@@ -326,13 +327,13 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 				// Error entry above, so its summary says CompleteWithErrors even though its state
 				// is Stopped.
 				var message = this._TaskLogEntries.Any(entry => entry.Level is LogEntryLevel.Error or LogEntryLevel.Critical) ? Resources.CompleteWithErrors : Resources.CompleteSuccessfully;
-				this._TaskLogEntries.Add(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Information, Resources.DesignationsProcessingComplete, message, LogEntryDisplayMethod.None));
+				this._TaskLogEntries.Enqueue(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Information, Resources.DesignationsProcessingComplete, message, LogEntryDisplayMethod.None));
 			});
 		}
 		catch (Exception exception)
 		{
 			this._TaskState = TechProcessState.CompleteWithErrors;
-			this._TaskLogEntries.Add(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Error, exception.Message, string.Empty, LogEntryDisplayMethod.None));
+			this._TaskLogEntries.Enqueue(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Error, exception.Message, string.Empty, LogEntryDisplayMethod.None));
 		}
 	}
 
@@ -342,7 +343,7 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 		// When the builder faults, no processing task is started, and the session ends with
 		// errors.
 		this._TaskState = TechProcessState.CompleteWithErrors;
-		this._TaskLogEntries.Add(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Error, Resources.ReportBuilderSessionFaulted, this._ReportBuilderManager.GetSessionState(this.SessionId)?.StateDescription ?? string.Empty, LogEntryDisplayMethod.None));
+		this._TaskLogEntries.Enqueue(new LogEntry(nameof(DocumentsDesignationSession), LogEntryLevel.Error, Resources.ReportBuilderSessionFaulted, this._ReportBuilderManager.GetSessionState(this.SessionId)?.StateDescription ?? string.Empty, LogEntryDisplayMethod.None));
 		this._ReportBuilderManager.StopSession(this.SessionId);
 	}
 
