@@ -67,17 +67,12 @@ namespace Welletec.Vertical.Web.Server
             bool required,
             CancellationToken cancellationToken)
         {
-            // Any failure, including a read-only attribute, a missing attribute or a type
-            // mismatch, is rethrown only when required is true; otherwise the method returns null.
+            // Any failure, such as a missing attribute or a type mismatch, is rethrown only when
+            // required is true; otherwise the method returns null. A read-only attribute is read
+            // like any other.
             try
             {
                 var attribute = await techObject.GetAttributeByName(attributeName, ComplexValueType.String, cancellationToken);
-
-                // A read-only attribute is rejected even though this method only reads.
-                if (attribute.IsReadOnly)
-                {
-                    throw new InvalidOperationException(string.Format(Resources.Attribute_IsReadonly, attributeName));
-                }
 
                 var stringValue = attribute.Value as StringValue;
 				var textValue = attribute.Value as TextValue;
