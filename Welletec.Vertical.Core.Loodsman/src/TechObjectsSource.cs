@@ -483,7 +483,8 @@ internal class TechObjectsSource : ITechObjectsSource
 		foreach (ITechObjectsLink link in links)
 		{
 			ITechObject parent = link.Object1;
-			// Если нет прав редактирования это не надо обрабатывать для всех родителей
+			// A parent the user may edit takes the moved link itself, so neither it nor the parents
+			// above it need a new version; only the read-only parents below it are processed.
 			if (parent.AccessLevel > TechObjectAccessLevel.Read)
 			{
 				break;
