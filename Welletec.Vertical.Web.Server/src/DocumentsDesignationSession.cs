@@ -44,9 +44,10 @@ internal class DocumentsDesignationSession : IDisposable, ITechProcess
 	protected readonly ITechDataRepository _Repository;
 
 	/// <summary>
-	/// Журнал задачи. The background task adds to it while requests read it, so it is a
-	/// concurrent queue, whose enumeration reads a snapshot.
+	/// Журнал задачи
 	/// </summary>
+	// The background task adds to the log while requests read it; a concurrent queue is
+	// enumerated as a snapshot.
 	protected readonly ConcurrentQueue<LogEntry> _TaskLogEntries = new();
 
 	/// <summary>
