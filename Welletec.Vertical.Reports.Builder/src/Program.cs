@@ -26,7 +26,7 @@ public static class Program
 			if (!TryGetParameterValue("--serverIdentifier", out string serverIdentifier))
 				throw new InvalidDataException(string.Format(Resources.CommandLineParameterNotSet, "--serverIdentifier"));
 			// The access token comes in the environment, not on the command line, which other users can read.
-			string accessToken = Environment.GetEnvironmentVariable("WELLETEC_ACCESS_TOKEN") ?? string.Empty;
+			string? accessToken = Environment.GetEnvironmentVariable("WELLETEC_ACCESS_TOKEN");
 			if (string.IsNullOrEmpty(accessToken))
 				throw new InvalidDataException(string.Format(Resources.CommandLineParameterNotSet, "WELLETEC_ACCESS_TOKEN"));
 
